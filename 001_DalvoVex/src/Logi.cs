@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.IO;
+
+
+namespace DalvoVex
+{
+    /// <summary>
+    /// Buffers timestamped lines in memory and appends them to the file named at construction only
+    /// when zapisz is called.
+    /// </summary>
+    internal class Logi
+    {
+        private StreamWriter plik;
+        private StringBuilder sb;
+        public bool Aktywne;
+        string nazwaPliku;
+
+        public Logi(string plikNazwa)
+        {
+            nazwaPliku = plikNazwa;
+            Aktywne = true;
+            sb = new StringBuilder();
+        }
+        public void dodajLinie(String s)
+        {
+            // Each line is prefixed with the local time in the current culture's default format.
+            sb.AppendLine(System.DateTime.Now.ToString() + " " + s);
+        }
+        public void czysc()
+        {
+            sb.Remove(0, sb.Length);
+        }
+        public int zapisz()
+        {
+            try
+            {
+                if (Aktywne)
+                {
+                    // The file is reopened in append mode on every save and closed afterwards, so
+                    // no handle stays open between saves.
+                    plik = new StreamWriter(nazwaPliku, true);
+                    plik.AutoFlush = true;
+                    plik.Write(sb.ToString());
+                    plik.WriteLine();
+                    // The buffer is cleared only after a successful write, so a failed save keeps
+                    // the pending lines.
+                    sb.Remove(0, sb.Length);
+                    plik.Close();
+                }
+            }
+
+            catch (Exception e)
+            {
+                // If the exception came from the first constructor call, plik may be null or a
+                // writer closed earlier, and this recovery path can itself throw.
+                plik.Close();
+                plik = new StreamWriter(nazwaPliku, true);
+                plik.AutoFlush = true;
+                // The error text is appended to the buffer and written, but the buffer is not
+                // cleared, so these lines are written again on the next save.
+                sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
+                plik.Write(sb.ToString());
+                plik.Close();
+                return -1;
+            }
+            return 0;
+        }
+        /// <summary>
+        /// Zapisuje do pliku nie korzystajac z zapisania lini komentarza
+        /// </summary>
+        /// <param name="s">Linia do zapisania w pliku</param>
+        /// <returns>0: zapis udany, -1: wystąpił wyjątek</returns>
+        public int zapisz(string s)
+        {
+            try
+            {
+                if (Aktywne)
+                {
+                    sb.AppendLine(System.DateTime.Now.ToString() + " " + s);
+                    plik = new StreamWriter(nazwaPliku, true);
+                    plik.AutoFlush = true;
+                    plik.Write(sb.ToString());
+                    // WriteLine of NewLine ends with two line breaks, leaving a blank line after
+                    // each entry.
+                    plik.WriteLine(plik.NewLine);
+                    plik.Close();
+                    sb.Remove(0, sb.Length);
+                }
+
+            }
+
+            catch (Exception e)
+            {
+                plik.Close();
+                plik = new StreamWriter(nazwaPliku, true);
+                plik.AutoFlush = true;
+                sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
+                plik.Write(sb.ToString());
+                plik.Close();
+                return -1;
+            }
+            return 0;
+        }
+        public void zamknij()
+        {
+            if(plik!=null)
+                plik.Close();
+        }
+        public void Otworz()
+        {
+            plik = new StreamWriter(nazwaPliku, true);
+            plik.AutoFlush = true;
+        }
+
+    }
+}
