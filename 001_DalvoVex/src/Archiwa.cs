@@ -22,11 +22,6 @@ namespace DalvoVex
         private int i, j, k, indeksKonf, indeks, iloscOdczytanychRekordow;
         private string ostatniBlad;
 
-        public string OstatniBlad
-        {
-            get { return ostatniBlad; }
-        }
-
         private byte[] hasp;
         byte bajt;
         bool analizaDanychKonfiguracyjnych;

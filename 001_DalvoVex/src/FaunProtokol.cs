@@ -28,7 +28,8 @@ namespace DalvoVex
 
         private bool szyfrowanie,
             opto,
-            zamknaCom;
+            zamknaCom,
+            czyWyslacHaspId;
 
         private int k,
             j,

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -420,9 +421,8 @@ namespace DalvoVex
             else
             {
                 sb = sb.Remove(sb.Length - 1, 1);
-                // Drops the trailing "; " plus the two-character Windows line break from the last
-                // AppendLine, four characters in all.
-                kodyOpis = kodyOpis.Remove(kodyOpis.Length - 4, 4);
+                // Drops the trailing "; " plus the line break of the last AppendLine.
+                kodyOpis = kodyOpis.Remove(kodyOpis.Length - 2 - Environment.NewLine.Length, 2 + Environment.NewLine.Length);
             }
             return sb.ToString();
         }
@@ -527,8 +527,8 @@ namespace DalvoVex
             else
             {
                 sb = sb.Remove(sb.Length - 1, 1);
-                // Same four-character trim as in the event analysis: "; " and the line break.
-                kodyOpis = kodyOpis.Remove(kodyOpis.Length - 4, 4);
+                // Same trim as in the event analysis: "; " and the line break.
+                kodyOpis = kodyOpis.Remove(kodyOpis.Length - 2 - Environment.NewLine.Length, 2 + Environment.NewLine.Length);
             }
             return sb.ToString();
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using typWartosci = DalvoVex.parametrOdczytowy.TypWartosci;
 
 namespace DalvoVex {
     /// <summary>
