@@ -76,6 +76,8 @@ namespace DalvoVex.Bootstrapper
                     return tmp;
                 }
 
+                if (OptoZlacze)
+                    OptoBudzenie();
                 portCom.Write(dane, 0, dane.Length);
             }
             catch (Exception ex)
