@@ -378,32 +378,33 @@ namespace WpfChartControl
         /// </summary>
         private void ChangeViewOfCharts(object sender, RoutedEventArgs e)
         {
-            // Going from 4-View to 1-View copies the four selections into the shared chart. A
-            // right-hand box is set to -1 when its unit is not accepted.
+            // Going from 4-View to 1-View copies the four selected quantities into the shared
+            // chart. A right-hand box is cleared when its unit differs from the left one's. The
+            // items are copied, not indices: the right-hand 1-View boxes hold per-unit lists.
             if(this.gridPanel1View.Visibility == System.Windows.Visibility.Hidden)
             {
-                this.cbPhysicalQuantityAxisUL1View.SelectedIndex = this.cbPhysicalQuantityAxisUL.SelectedIndex;
+                this.cbPhysicalQuantityAxisUL1View.SelectedItem = this.cbPhysicalQuantityAxisUL.SelectedItem;
 
                 PhysicalQuantity selectedUnitY1 = (PhysicalQuantity)this.cbPhysicalQuantityAxisUL.SelectedItem; // jednostka wskazana w comboboxie
                 PhysicalQuantity selectedUnitY2 = (PhysicalQuantity)this.cbPhysicalQuantityAxisUR.SelectedItem; // jednostka wskazana w comboboxie
 
-                if (!selectedUnitY1.Unit.Equals(selectedUnitY2))
+                if (!selectedUnitY1.Unit.Equals(selectedUnitY2.Unit))
                 {
                     this.cbPhysicalQuantityAxisUR1View.SelectedIndex = -1;
                 }
-                else this.cbPhysicalQuantityAxisUR1View.SelectedIndex = this.cbPhysicalQuantityAxisUR.SelectedIndex;
+                else this.cbPhysicalQuantityAxisUR1View.SelectedItem = this.cbPhysicalQuantityAxisUR.SelectedItem;
 
 
-                this.cbPhysicalQuantityAxisDL1View.SelectedIndex = this.cbPhysicalQuantityAxisDL.SelectedIndex;
+                this.cbPhysicalQuantityAxisDL1View.SelectedItem = this.cbPhysicalQuantityAxisDL.SelectedItem;
 
-                selectedUnitY1 = (PhysicalQuantity)this.cbPhysicalQuantityAxisUL.SelectedItem; // jednostka wskazana w comboboxie
-                selectedUnitY2 = (PhysicalQuantity)this.cbPhysicalQuantityAxisUR.SelectedItem; // jednostka wskazana w comboboxie
+                selectedUnitY1 = (PhysicalQuantity)this.cbPhysicalQuantityAxisDL.SelectedItem; // jednostka wskazana w comboboxie
+                selectedUnitY2 = (PhysicalQuantity)this.cbPhysicalQuantityAxisDR.SelectedItem; // jednostka wskazana w comboboxie
 
-                if (!selectedUnitY1.Unit.Equals(selectedUnitY2))
+                if (!selectedUnitY1.Unit.Equals(selectedUnitY2.Unit))
                 {
-                    this.cbPhysicalQuantityAxisUR1View.SelectedIndex = -1;
+                    this.cbPhysicalQuantityAxisDR1View.SelectedIndex = -1;
                 }
-                else this.cbPhysicalQuantityAxisDR1View.SelectedIndex = this.cbPhysicalQuantityAxisDR.SelectedIndex;
+                else this.cbPhysicalQuantityAxisDR1View.SelectedItem = this.cbPhysicalQuantityAxisDR.SelectedItem;
 
                 // Visibility of gridPanel1View is the only view flag. SaveAxisToPng and this
                 // method both test it.
@@ -415,15 +416,15 @@ namespace WpfChartControl
             }
             else
             {
-                // Going back copies the 1-View indices into the 4-View boxes. A right-hand box at
-                // -1 is not copied, so its 4-View chart keeps its earlier quantity.
-                this.cbPhysicalQuantityAxisUL.SelectedIndex = this.cbPhysicalQuantityAxisUL1View.SelectedIndex; ;
+                // Going back copies the 1-View quantities into the 4-View boxes. A right-hand box
+                // with nothing selected is not copied, so its 4-View chart keeps its earlier quantity.
+                this.cbPhysicalQuantityAxisUL.SelectedItem = this.cbPhysicalQuantityAxisUL1View.SelectedItem;
                 if (this.cbPhysicalQuantityAxisUR1View.SelectedIndex != -1)
-                    this.cbPhysicalQuantityAxisUR.SelectedIndex = this.cbPhysicalQuantityAxisUR1View.SelectedIndex;
+                    this.cbPhysicalQuantityAxisUR.SelectedItem = this.cbPhysicalQuantityAxisUR1View.SelectedItem;
 
-                this.cbPhysicalQuantityAxisDL.SelectedIndex = this.cbPhysicalQuantityAxisDL1View.SelectedIndex;
+                this.cbPhysicalQuantityAxisDL.SelectedItem = this.cbPhysicalQuantityAxisDL1View.SelectedItem;
                 if (this.cbPhysicalQuantityAxisDR1View.SelectedIndex != -1)
-                    this.cbPhysicalQuantityAxisDR.SelectedIndex = this.cbPhysicalQuantityAxisDR1View.SelectedIndex;
+                    this.cbPhysicalQuantityAxisDR.SelectedItem = this.cbPhysicalQuantityAxisDR1View.SelectedItem;
 
                 this.gridPanel4View.Visibility = Visibility.Visible;
                 this.gridPanel1View.Visibility = Visibility.Hidden;

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WpfChartControl
+{
+    public partial class App : Application
+    {
+    }
+}
