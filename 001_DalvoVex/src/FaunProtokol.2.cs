@@ -386,6 +386,7 @@ namespace DalvoVex
                         case 0: p.dWartosc = (p.dWartosc / 1000.0); p.sWartosc = p.dWartosc.ToString("f3");break;
                         case 1: p.dWartosc = (p.dWartosc / 100.0); p.sWartosc = p.dWartosc.ToString("f2"); break;
                         case 2: p.dWartosc = (p.dWartosc / 10.0); p.sWartosc = p.dWartosc.ToString("f1"); break;
+                        case 3: p.sWartosc = p.dWartosc.ToString("f0"); break;
                         }
                         p.jednostka = "m3/h"; break;
                     case 3: case 4: case 5:

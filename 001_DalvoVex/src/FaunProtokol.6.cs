@@ -343,7 +343,7 @@ namespace DalvoVex
 
 				// Input numbers above 3 are sent as input 0, so only four inputs can be addressed.
 				if(parametry[0].dane[0] > 3)
-					parametryZapis.Add(new parametrZapisowy(0));
+					parametryZapis.Add(new parametrZapisowy((byte)0));
 				else
 					parametryZapis.Add(new parametrZapisowy(parametry[0].dane[0]));
 
@@ -448,9 +448,9 @@ namespace DalvoVex
 						return -3;
 					}
 
-					// Fields 4 and 8 of the decoded reply give the unit and multiplier settings;
+					// Fields 4 and 7 of the decoded reply give the unit and multiplier settings;
 					// the indices assume the layout that analizaMetrologiiObiegow leaves behind.
-					obliczJednostkiMnozniki((byte)parametryOdczyt[4].iWartosc, (byte)parametryOdczyt[8].iWartosc);
+					obliczJednostkiMnozniki((byte)parametryOdczyt[4].iWartosc, (byte)parametryOdczyt[7].iWartosc);
 				}
 				else
 				{

@@ -702,14 +702,13 @@ namespace DalvoVex
             log.dodajLinie(jezyk.OdczytIlosciRekordow);
             ostatniBlad = jezyk.OdczytIlosciRekordow + ":\n";
 
-            // Only a reply with result 0 is analysed; any other result still returns 0 here.
-            if (odczyt(0x61, null, zamknacCom) == 0)
+            // Only a reply with result 0 is analysed; any other result is returned as odczyt gives it.
+            if ((i = odczyt(0x61, null, zamknacCom)) != 0)
+                return i;
+            if (analizaIlosciRekordowArch() < 0)
             {
-                if (analizaIlosciRekordowArch() < 0)
-                {
-                    log.zapisz();
-                    return -2;
-                }
+                log.zapisz();
+                return -2;
             }
             return 0;
         }
