@@ -459,10 +459,9 @@ namespace DalvoVex
         }
 
         /// <summary>
-        /// Rebuilds the appearance/clearance map for every record, from the newest index down. The
-        /// loop stops at i &gt; 0, so row 0 never starts a search, though it can still be found as
-        /// the clearing record. Slot 12 text is appended, so if it already holds text, calling this
-        /// again adds the durations a second time. Returns the number of list entries.
+        /// Rebuilds the appearance/clearance map for every record, from the newest index down to row
+        /// 0. Slot 12 is cleared before its durations are written again, so a rebuild gives the same
+        /// text. Returns the number of list entries.
         /// </summary>
         public int SortowanieArchAwarii()
         {
@@ -471,7 +470,7 @@ namespace DalvoVex
             else
                 rekordyAwariiSort.Clear();
 
-            for (i = rekordyAwarii.Count - 1; i > 0; --i)
+            for (i = rekordyAwarii.Count - 1; i >= 0; --i)
             {
                 if (rekordyAwarii[i][0] == null)                //błędny rekord
                 {
@@ -479,6 +478,7 @@ namespace DalvoVex
                 }
                 if (rekordyAwarii[i][11].iWartosc > 0)                  //pozostały błędy lub było coś co teraz ustąpiło
                 {
+                    rekordyAwarii[i][12].sWartosc = null;
                     rekordyAwariiSort.Add(i);
                     rekordyAwariiSort.Add(-1);
 

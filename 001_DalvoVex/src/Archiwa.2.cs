@@ -205,6 +205,17 @@ namespace DalvoVex {
                 tablicaIntOdczyt[8] = ramkaOdp[indeks++] + (ramkaOdp[indeks++] << 8);
                 tablicaIntOdczyt[9] = ramkaOdp[indeks++] + (ramkaOdp[indeks++] << 8);
                 tablicaIntOdczyt[10] = ramkaOdp[indeks++] + (ramkaOdp[indeks++] << 8);
+                maksIloscRekordowArchiwum.ZmianKonfMetrologicznej = tablicaIntOdczyt[0];
+                maksIloscRekordowArchiwum.ZmianKonfUzytkownika = tablicaIntOdczyt[1];
+                maksIloscRekordowArchiwum.Awarii = tablicaIntOdczyt[2];
+                maksIloscRekordowArchiwum.Zdarzen = tablicaIntOdczyt[3];
+                maksIloscRekordowArchiwum.Rozliczeniowego = tablicaIntOdczyt[4];
+                maksIloscRekordowArchiwum.Rocznego = tablicaIntOdczyt[5];
+                maksIloscRekordowArchiwum.Miesiecznego = tablicaIntOdczyt[6];
+                maksIloscRekordowArchiwum.Dobowego = tablicaIntOdczyt[7];
+                maksIloscRekordowArchiwum.Godzinnego = tablicaIntOdczyt[8];
+                maksIloscRekordowArchiwum.ZmiennyOkres = tablicaIntOdczyt[9];
+                maksIloscRekordowArchiwum.Taryfowego = tablicaIntOdczyt[10];
             }
             catch (Exception ex) {
                 ostatniBlad = ex.Message;

@@ -208,7 +208,7 @@ namespace DalvoVex
             {
                // Chart settings are saved on close. A non-zero save result gives 1, and
                // ostatniBlad is copied from the saver in both outcomes.
-               if (WykresParametry.Zapisz("dll\\Wykres.txt") != 0)
+               if (WykresParametry.Zapisz(System.IO.Path.Combine("dll", "Wykres.txt")) != 0)
                 {
                     ostatniBlad = WykresParametry.OstatniBlad;
                     return 1;

@@ -505,7 +505,7 @@ namespace DalvoVex
                 // label printed for it.
                 rekord[a].nazwa = "Objętość masowa przetwornika " + (rekord[6].iWartosc + 1);
                 rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-                rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
+                rekord[a].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
                 rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                 rekord[a].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
             }

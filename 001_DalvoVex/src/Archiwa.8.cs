@@ -311,6 +311,7 @@ namespace DalvoVex
                                     {
                                         case "GJ":
                                         case "J": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 GJ/imp"; break; case 1: p.sWartosc = "0,001 GJ/imp"; break; case 2: p.sWartosc = "0,01 GJ/imp"; break; } break;
+                                        case "GCAL":
                                         case "cal": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 Mcal/imp"; break; case 1: p.sWartosc = "0,001 Gcal/imp"; break; case 2: p.sWartosc = "0,01 Gcal/imp"; break; } break;
                                         case "Wh":
                                         case "kWh":
@@ -330,7 +331,9 @@ namespace DalvoVex
                                 else
                                     switch (jednostkiMnozniki.energiaJedn)
                                     {
+                                        case "GJ":
                                         case "J": switch (p.iWartosc) { case 0: p.sWartosc = "0,001 GJ/imp"; break; case 1: p.sWartosc = "0,01 GJ/imp"; break; case 2: p.sWartosc = "0,1 GJ/imp"; break; } break;
+                                        case "GCAL":
                                         case "cal": switch (p.iWartosc) { case 0: p.sWartosc = "0,001 Gcal/imp"; break; case 1: p.sWartosc = "0,01 Gcal/imp"; break; case 2: p.sWartosc = "0,1 Gcal/imp"; break; } break;
                                         case "Wh":
                                         case "kWh":
@@ -350,7 +353,9 @@ namespace DalvoVex
                                 else
                                     switch (jednostkiMnozniki.energiaJedn)
                                     {
+                                        case "GJ":
                                         case "J": switch (p.iWartosc) { case 0: p.sWartosc = "0,01 GJ/imp"; break; case 1: p.sWartosc = "0,1 GJ/imp"; break; case 2: p.sWartosc = "1 GJ/imp"; break; } break;
+                                        case "GCAL":
                                         case "cal": switch (p.iWartosc) { case 0: p.sWartosc = "0,01 Gcal/imp"; break; case 1: p.sWartosc = "0,1 Gcal/imp"; break; case 2: p.sWartosc = "1 Gcal/imp"; break; } break;
                                         case "Wh":
                                         case "kWh":
@@ -370,7 +375,9 @@ namespace DalvoVex
                                 else
                                     switch (jednostkiMnozniki.energiaJedn)
                                     {
+                                        case "GJ":
                                         case "J": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 GJ/imp"; break; case 1: p.sWartosc = "1 GJ/imp"; break; case 2: p.sWartosc = "10 GJ/imp"; break; } break;
+                                        case "GCAL":
                                         case "cal": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 Gcal/imp"; break; case 1: p.sWartosc = "1 Gcal/imp"; break; case 2: p.sWartosc = "10 Gcal/imp"; break; } break;
                                         case "Wh":
                                         case "kWh":

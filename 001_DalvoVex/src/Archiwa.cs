@@ -165,7 +165,7 @@ namespace DalvoVex
 
             // The single parameter is circuit number 0. Later it is overwritten with the archive
             // type so the same list can be reused for command 96.
-            parametry.Add(new parametrZapisowy(0));
+            parametry.Add(new parametrZapisowy((byte)0));
             ramka.ZlozRozkaz(81, parametry); //#3
             if (ramka.Wyslij() < 0)
             {

@@ -97,27 +97,31 @@ namespace DalvoVex {
         }
 
         /// <summary>
-        /// Resets ranges and clears Czas only; every value series keeps its old contents, so a
-        /// second collection appends to the first and the series no longer line up with Czas.
+        /// Resets ranges and clears Czas and every value series, so a second collection starts
+        /// afresh.
         /// </summary>
         internal void Inicjuj(JednostkiMnozniki jedn) {
             jednostki = jedn;
             MocMinimalna=MocMaksymalna=PrzeplywMinimalny=PrzeplywMaksymalny=TemperaturaPowrotuMinimalna=TemperaturaPowrotuMaksymalna=TemperaturaZasilaniaMinimalna=TemperaturaZasilaniaMaksymalna=0;
             Czas.Clear();
+            TemperaturaZasilaniaChwilowa.Clear(); TemperaturaZasilaniaSrednia.Clear(); TemperaturaPowrotuChwilowa.Clear(); TemperaturaPowrotuSrednia.Clear();
+            TemperaturaRoznicaChwilowa.Clear(); TemperaturaRoznicaSrednia.Clear();
+            MocChwilowa.Clear(); MocSrednia.Clear(); PrzeplywChwilowy.Clear(); PrzeplywSredni.Clear();
         }
 
         internal string OstatniBlad { get { return ostatniBlad; } }
 
         /// <summary>
-        /// Fields 23 to 32 of the record are read in a fixed order: instantaneous power, flow,
-        /// supply, return and difference, then the same five as averages. A value is kept only when
-        /// the mask allows it and its type has a CoCwU bit; the record needs at least 33 entries.
+        /// Ten fields of the record are read in a fixed order: instantaneous power, flow, supply,
+        /// return and difference, then the same five as averages; they start at field 23 in the
+        /// version 1 layout and at field 18 in the version 0 layout. A value is kept only when the
+        /// mask allows it and its type has a CoCwU bit.
         /// </summary>
         internal void DodajDane(List<parametrOdczytowy> rekord) {
             Czas.Add(rekord[1].sWartosc + " " + rekord[2].sWartosc);
             // Each later field is reached by incrementing, so reordering or removing a block
             // shifts every field after it.
-            i = 23;
+            i = Archiwa.nrWersjiRozkazu == 0 ? 18 : 23;
             if (maska.MocChwilowa && (rekord[i].typWartosci & typWartosci.CoCwU) > 0) {
                 MocChwilowa.Add(rekord[i].dWartosc);
                 if (MocMinimalna > rekord[i].dWartosc)
@@ -194,9 +198,9 @@ namespace DalvoVex {
                 // The current directory path is borrowed as a temporary holder; on success it is
                 // left as ostatniBlad.
                 ostatniBlad = Environment.CurrentDirectory;
-                // The name is joined to the current directory with a backslash and any existing
-                // file is overwritten.
-                StreamWriter sw = new StreamWriter(ostatniBlad + "\\" + nazwaPliku, false);
+                // The name is joined to the current directory with the platform's separator and
+                // any existing file is overwritten.
+                StreamWriter sw = new StreamWriter(Path.Combine(ostatniBlad, nazwaPliku), false);
                 sw.WriteLine(TypArchiwum);
                 // Units come from jednostki, so Inicjuj must have run before saving.
                 sw.WriteLine(jednostki.tempJedn + ";" + jednostki.mocJedn + ";" + jednostki.przeplywJedn);

@@ -470,7 +470,7 @@ namespace DalvoVex
         /// </summary>
         public int OdczytCzasu(bool zamknaCom)
         {
-            if (odczyt(0x55, null, false) != 0) //dodatkowe parametry rozkazu
+            if (odczyt(0x55, null, zamknaCom) != 0) //dodatkowe parametry rozkazu
             {
                 CzasAutoZmiana = false;
                 return -1;
