@@ -17,16 +17,10 @@ namespace DalvoVex.Tests
         static List<parametrZapisowy> P(params object[] wartosci) =>
             wartosci.Select(w => w is string s ? new parametrZapisowy(s) : w is int i ? new parametrZapisowy(i) : new parametrZapisowy((byte)w)).ToList();
 
-        static (LicznikNaPorcie, FaunProtokol) Licznik(string pamiec)
-        {
-            var licznik = new LicznikNaPorcie(pamiec);
-            return (licznik, FaunProtokolOdczytTests.Polacz(licznik));
-        }
-
         [Fact]
         public void MetrologiaObiegu()
         {
-            var (licznik, faun) = Licznik("51 00 = 00 09 02 8A E803 19000000\n11 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("51 00 = 00 09 02 8A E803 19000000\n11 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfiguracjiMetrologicznejObiegu(0, true));
@@ -51,7 +45,7 @@ namespace DalvoVex.Tests
         {
             // dT 2.5 C; extra register and threshold on, tariff 1 flow, tariff 2 power; in whole; cold 3.0 C;
             // thresholds 1234 and 567; multiplier 3.
-            var (licznik, faun) = Licznik("56 00 = 00 C4090000 2B 01 B80B0000 D2040000 37020000 03\n16 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("56 00 = 00 C4090000 2B 01 B80B0000 D2040000 37020000 03\n16 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfiguracjiUzytkownikaObiegu(0, true));
@@ -78,7 +72,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void WejsciaImpulsowe()
         {
-            var (licznik, faun) = Licznik("12 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("12 = 00\n");
             using (licznik)
             {
                 // Input 5 is sent as input 0, one byte; debouncing 3, range 1, mode 0, enabled; 1.5; "1A2B".
@@ -91,7 +85,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void CzasyArchiwow()
         {
-            var (licznik, faun) = Licznik("59 = 00 3C00 0F00 01 02 03 04 05 06 07\n19 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("59 = 00 3C00 0F00 01 02 03 04 05 06 07\n19 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfiguracjiCzasuArchiwow(true));
@@ -111,7 +105,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void PojemnosciIIlosciRekordowArchiwow()
         {
-            var (licznik, faun) = Licznik(Pojemnosci + Ilosci + "1A = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik(Pojemnosci + Ilosci + "1A = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfiguracjiPojemnosciArchiwow(true));
@@ -136,7 +130,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void IloscRekordowGdyWymianaSieNieUdaDajeKodBledu()
         {
-            var (licznik, faun) = Licznik("");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("");
             using (licznik)
                 Assert.NotEqual(0, faun.OdczytIlosciRekordowArch(true));
         }
@@ -144,7 +138,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void WykrywanieAwarii()
         {
-            var (licznik, faun) = Licznik("5D 00 = 00 01 02 03 04 05 06 07 08 09\n5D 01 = 10 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D 0E 0F 10 11 12 13 14 15 16 17\n1D = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("5D 00 = 00 01 02 03 04 05 06 07 08 09\n5D 01 = 10 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D 0E 0F 10 11 12 13 14 15 16 17\n1D = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfWykrywaniaAwarii(1, true));
@@ -173,7 +167,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void ModulDodatkowy()
         {
-            var (licznik, faun) = Licznik("54 00 = 00 0102 15 0120000000000000 02 02 01 6400 E803 0A 6400 E803 0102030405060708090A0B0C0D0E0F1011121314151617\n14 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("54 00 = 00 0102 15 0120000000000000 02 02 01 6400 E803 0A 6400 E803 0102030405060708090A0B0C0D0E0F1011121314151617\n14 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfModDod(0));
@@ -197,7 +191,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void SiecIOptozlacze()
         {
-            var (licznik, faun) = Licznik("53 = 00 0102030405060708090A0B0C0D0E0F1011121314151617\n13 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("53 = 00 0102030405060708090A0B0C0D0E0F1011121314151617\n13 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfSiecOpto());
@@ -220,7 +214,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void PomiarTemperaturyZBlokiemHasp()
         {
-            var (licznik, faun) = Licznik("63 = 00 05\n23 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("63 = 00 05\n23 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfPomiaruTemp());
@@ -241,7 +235,7 @@ namespace DalvoVex.Tests
         public void KalibracjaTemperaturyDoPlikuIZPliku()
         {
             string dane = string.Concat(Enumerable.Range(1000, 24).Select(i => $" {i & 0xFF:X2} {i >> 8:X2}"));
-            var (licznik, faun) = Licznik("67 =00" + dane + "\n27 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("67 =00" + dane + "\n27 = 00\n");
             string plik = Path.GetTempFileName();
             using (licznik)
             {
@@ -256,7 +250,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void Wyswietlanie()
         {
-            var (licznik, faun) = Licznik(Pojemnosci + "58 = 10 FF0F00C0 0A00 1E 2C01 5802 0500 0A00 0300 0200 0F00 01 02 03 04 05 06 0102030405060708090A0B0C0D0E0F1011\n18 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik(Pojemnosci + "58 = 10 FF0F00C0 0A00 1E 2C01 5802 0500 0A00 0300 0200 0F00 01 02 03 04 05 06 0102030405060708090A0B0C0D0E0F1011\n18 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfWyswietlania());
@@ -278,7 +272,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void Zasilanie()
         {
-            var (licznik, faun) = Licznik("57 = 00 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D\n17 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("57 = 00 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D\n17 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytZasilania());

@@ -17,6 +17,12 @@ namespace DalvoVex.Tests
         internal static FaunProtokol Polacz(LicznikNaPorcie licznik, bool szyfrowanie = false) =>
             new FaunProtokol(licznik.Port, 9600, Parity.Even, 1000, szyfrowanie, false);
 
+        internal static (LicznikNaPorcie, FaunProtokol) Licznik(string pamiec)
+        {
+            var licznik = new LicznikNaPorcie(pamiec);
+            return (licznik, Polacz(licznik));
+        }
+
         static void SprawdzDaneFabryczne(FaunProtokol faun)
         {
             Assert.Equal(0, faun.OdczytDanychFabrycznych());

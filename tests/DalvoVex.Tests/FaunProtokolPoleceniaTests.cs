@@ -10,19 +10,13 @@ namespace DalvoVex.Tests
     /// <summary>Clock, calibration, service commands, tests of the meter and the session settings of FaunProtokol.</summary>
     public class FaunProtokolPoleceniaTests
     {
-        static (LicznikNaPorcie, FaunProtokol) Licznik(string pamiec)
-        {
-            var licznik = new LicznikNaPorcie(pamiec);
-            return (licznik, FaunProtokolOdczytTests.Polacz(licznik));
-        }
-
         static int Sekundy(DateTime t) => (int)(t - new DateTime(1970, 1, 1)).TotalSeconds;
         static string Le(int v) => string.Join(" ", BitConverter.GetBytes(v).Select(b => b.ToString("X2")));
 
         [Fact]
         public void ZapisDanychFabrycznych()
         {
-            var (licznik, faun) = Licznik("10 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("10 = 00\n");
             using (licznik)
             {
                 // The production date takes the hour and minute of now.
@@ -38,7 +32,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void ZegarIJegoKorekta()
         {
-            var (licznik, faun) = Licznik("15 = 00\n1E = 00\n1F = 00\n5F = 00 A8610080\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("15 = 00\n1E = 00\n1F = 00\n5F = 00 A8610080\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.ZapisCzasu(2026, 12, 14, 12, 30, 0, true));
@@ -56,7 +50,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void RejestrPrzelicznika()
         {
-            var (licznik, faun) = Licznik("1B = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("1B = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.ZapisRejestruPrzelicznika(3, 1, 123456));
@@ -67,7 +61,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void KalibracjaPomiaruTemperatury()
         {
-            var (licznik, faun) = Licznik("25 00 = 00\n25 01 = 00 0000 FEFF FDFF E803 0100\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("25 00 = 00\n25 01 = 00 0000 FEFF FDFF E803 0100\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.KalibracjaPomiaruTemp(0));
@@ -81,7 +75,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void TestyLicznika()
         {
-            var (licznik, faun) = Licznik("20 = 00 04\n24 00 = 00 3412 7856\n24 01 = 00\n68 = 00 05\n69 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("20 = 00 04\n24 00 = 00 3412 7856\n24 01 = 00\n68 = 00 05\n69 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.TestPamieci());
@@ -103,7 +97,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void BezpieczenstwoIOprogramowanie()
         {
-            var (licznik, faun) = Licznik("1C = 00\n65 01 = 00 CDAB\n21 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("1C = 00\n65 01 = 00 CDAB\n21 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.ZapisKluczaKrypto("000102030405060708090A0B0C0D0E0F"));
@@ -118,7 +112,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void ObslugaAwariiIArchiwow()
         {
-            var (licznik, faun) = Licznik("22 = 00\n26 = 00\n28 = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("22 = 00\n26 = 00\n28 = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.konfiguracjaWykrywaniaAwarii(1));
@@ -131,7 +125,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void EksportIOptozlacze()
         {
-            var (licznik, faun) = Licznik("6A = 00 01\n2A = 00\n2B = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("6A = 00 01\n2A = 00\n2B = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytEksportu());
@@ -145,7 +139,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void SurowaRamka()
         {
-            var (licznik, faun) = Licznik("7E 4D 16 6E = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("7E 4D 16 6E = 00\n");
             using (licznik)
             {
                 // Mode 1, address 5, one length byte; the data needs stuffing.
@@ -163,7 +157,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void UstawieniaSesji()
         {
-            var (licznik, faun) = Licznik(FaunProtokolOdczytTests.Czas);
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik(FaunProtokolOdczytTests.Czas);
             using (licznik)
             {
                 faun.UstawAdresowanie(1, 0x2A);
