@@ -365,13 +365,13 @@ namespace DalvoVex
             if (analizaWspolnaRamki(ramka.rekordy[3 + nrRekordu]) != 0)
             {
                 ostatniBlad = jezyki.BladAnalizyRekordu + ostatniBlad;
-                rekord = null;
+                rekord.Clear();
                 return -4;
             }
             else if (kodBleduWartosc != 0)
             {
                 ostatniBlad = jezyki.BladAnalizyRekordu + kodBleduOpis;
-                rekord = null;
+                rekord.Clear();
                 return -4;
             }
 
@@ -484,7 +484,6 @@ namespace DalvoVex
                 case ArchiwaTyp.Progowe1:
                 case ArchiwaTyp.Progowe2:
                     analizArchProgowe(ramka.Odpowiedz);
-                    WykresParametry.DodajDane(rekord);
                     break;
                 default:
                     ostatniBlad = "Nieznany typ archiwum";

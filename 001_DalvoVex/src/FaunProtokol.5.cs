@@ -1048,7 +1048,6 @@ namespace DalvoVex
                 #region pakiet: 4d 14 01 00 16
                 portCom.Open();
 
-                ramkaPyt = new byte[5];
                 ramkaPyt[0] = 0x4d;
                 ramkaPyt[1] = 0x14;
                 ramkaPyt[2] = 0x01;

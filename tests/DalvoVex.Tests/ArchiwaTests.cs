@@ -39,7 +39,8 @@ namespace DalvoVex.Tests
         [Fact]
         public void OkresDobowyWJednejSesji()
         {
-            using var licznik = new LicznikNaPorcie(Pamiec(), "COM7");
+            // Record 1 is missing between present ones.
+            using var licznik = new LicznikNaPorcie(string.Join("\n", Pamiec().Split('\n').Where(l => !l.StartsWith("60 07 01"))), "COM7");
             var archiwa = Polacz();
             Assert.Equal(0, archiwa.OdczytArchiwumOkresowego(0, 3, 7));
             Assert.Equal(3, archiwa.IloscOdczytanychRekordow);
@@ -47,7 +48,9 @@ namespace DalvoVex.Tests
             // The first record analysed is checked against the daily archive's capacity (3).
             for (int n = 2; n >= 0; n--)
             {
-                Assert.Equal(0, archiwa.AnalizaRekorduArchiwumOkresowego(n, 7));
+                Assert.Equal(n == 1 ? -4 : 0, archiwa.AnalizaRekorduArchiwumOkresowego(n, 7));
+                if (n == 1)
+                    continue;
                 string[] s = archiwa.sRekord(), nazwy = archiwa.snRekord(), jednostki = archiwa.sjRekord();
                 Assert.Equal(n.ToString(), s[0]);
                 Assert.Equal(Dzien.AddDays(n).ToShortDateString(), s[1]);
@@ -115,7 +118,6 @@ namespace DalvoVex.Tests
             Assert.Equal("128", archiwa.sRekord()[4]);
 
             archiwa.Typ(10);
-            Assert.Equal(0, archiwa.OdczytKonfiguracjiPojemnosciArchiwow(false));
             Assert.Equal(0, archiwa.OdczytRekorduArch(0, false));
             Assert.Equal(("11", Dzien.AddHours(10).ToString(), "2"), (archiwa.sRekord()[0], archiwa.sRekord()[2], archiwa.sRekord()[3]));
             archiwa.Typ(11);

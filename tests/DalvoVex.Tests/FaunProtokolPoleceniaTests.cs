@@ -144,9 +144,7 @@ namespace DalvoVex.Tests
             {
                 // Mode 1, address 5, one length byte; the data needs stuffing.
                 // The fixed test frame is not a frame the meter takes: nothing comes back before the timeout.
-                // test() leaves its object with a 5-byte frame buffer, so the raw frame goes through another.
                 Assert.StartsWith("\nPobieranie danych zakończone (", faun.test());
-                faun = FaunProtokolOdczytTests.Polacz(licznik);
                 Assert.Equal(0, faun.PolecenieWyslij(0x12, 5, 4, new byte[] { 0x7E, 0x4D, 0x16, 0x6E }));
                 Assert.Equal(-1, faun.kodowanieRamki(new byte[3], 5));
                 Assert.Equal(0, faun.kodowanieRamki(new byte[] { 0x4D, 0x02, 0x01 }, 3));
