@@ -151,8 +151,9 @@ namespace DalvoVex
 
             p = new parametrOdczytowy();
             p.nazwa = "Opisy kodów błędów";
-            // j - 2 is the changed-bits mask (slot 10). It is not the narrowed value in slot 11.
-            p.iWartosc = rekordyAwarii[i][j - 2].iWartosc;
+            // j - 3 is the changed-bits mask (slot 10) that KodyOpis describes. It is not the
+            // narrowed value in slot 11.
+            p.iWartosc = rekordyAwarii[i][j - 3].iWartosc;
             p.sWartosc = maska.KodyOpis;
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekordyAwarii[i][j++] = p;

@@ -109,10 +109,9 @@ namespace DalvoVex {
                 for (int i = 2; i < 16; i++)
                     klucz[i] = (Byte)(0xC7 - (i * 3));
                 List<byte> r = new List<byte>(ramkaOdp);
-                // The trailer is cut off first: 2 bytes for 2-byte commands, otherwise 3. Then the
-                // header and the two clear bytes are removed, leaving only the encrypted block.
-                if ((ramkaOdp[1] & 0x0E) == 2) r.RemoveRange((ramkaOdp.Count - 2), 2);
-                else r.RemoveRange((ramkaOdp.Count - 3), 3);
+                // The trailer (data CRC and end mark) is cut off first. Then the header and the two
+                // clear bytes are removed, leaving only the encrypted block.
+                r.RemoveRange((ramkaOdp.Count - 2), 2);
                 r.RemoveRange(0, daneUzytkownikaStart + 2);
                 byte[] dane = r.ToArray();
                 byte[] dane_szyfrowane = new byte[dane.Length];

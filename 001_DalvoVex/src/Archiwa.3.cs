@@ -405,7 +405,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
                     indeks += 2;
                 }
                 rekord.Add(p);

@@ -370,7 +370,7 @@ namespace DalvoVex {
                 rekord[20].jednostka = jednostkiMnozniki.energiaJedn;
                 rekord[20].sWartosc = rekord[20].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
                 rekord[20].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
-            } else if (rekord[6].iWartosc > 3 && rekord[6].iWartosc < 13) {
+            } else if (rekord[6].iWartosc > 3 && rekord[6].iWartosc < 13 || rekord[6].iWartosc == 21) {
                 rekord[20].dWartosc = rekord[20].iWartosc * jednostkiMnozniki.objetoscMn;
                 rekord[20].jednostka = jednostkiMnozniki.objetoscJedn;
                 rekord[20].sWartosc = rekord[20].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);

@@ -829,7 +829,7 @@ namespace DalvoVex {
                 }
                 // This unit applies only to the volume branch. The energy branch sets kWh or MWh
                 // per case.
-                p.jednostka = "m3/h";
+                p.jednostka = "m3";
             } else {
                 // The energy multiplier follows the energy half of the label. For example,
                 // resolution 2 means 0.01 MWh, shown with format f2.

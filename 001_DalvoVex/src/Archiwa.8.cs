@@ -310,7 +310,7 @@ namespace DalvoVex
                                     switch (jednostkiMnozniki.energiaJedn)
                                     {
                                         case "GJ":
-                                        case "J": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 GJ/imp"; break; case 1: p.sWartosc = "0,001 GJ/imp"; break; case 2: p.sWartosc = "0,01 GJ/imp"; break; } break;
+                                        case "J": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 MJ/imp"; break; case 1: p.sWartosc = "0,001 GJ/imp"; break; case 2: p.sWartosc = "0,01 GJ/imp"; break; } break;
                                         case "GCAL":
                                         case "cal": switch (p.iWartosc) { case 0: p.sWartosc = "0,1 Mcal/imp"; break; case 1: p.sWartosc = "0,001 Gcal/imp"; break; case 2: p.sWartosc = "0,01 Gcal/imp"; break; } break;
                                         case "Wh":

@@ -203,14 +203,15 @@ namespace DalvoVex
                 if (ramka.Wyslij() < 0)
                 {
                     bladyWyjscia.Append(ramka.OstatniBlad + "; ");
+                    iloscOdczytanychRekordow++;
                     continue;
                 }
                 if (ramka.Odbierz(iloscOdczytanychRekordow) < 0)
                 {
                     bladyWyjscia.Append(ramka.OstatniBlad + "; ");
                 }
-                // Advances even when receiving failed, so the reply for the next record still goes
-                // to its own slot.
+                // Advances even when sending or receiving failed, so the reply for the next record
+                // still goes to its own slot.
                 iloscOdczytanychRekordow++;
             }
             ostatniBlad = bladyWyjscia.ToString();
@@ -362,6 +363,11 @@ namespace DalvoVex
             // relies on it.
             archiwaTyp = (ArchiwaTyp)typArchiwum;
             // Record slots begin after the three configuration replies.
+            if (nrRekordu < 0 || 3 + nrRekordu >= ramka.rekordy.Count)
+            {
+                ostatniBlad = "Nr rekordu jest poza zakresem odczytanych rekordów";
+                return -2;
+            }
             if (analizaWspolnaRamki(ramka.rekordy[3 + nrRekordu]) != 0)
             {
                 ostatniBlad = jezyki.BladAnalizyRekordu + ostatniBlad;
@@ -432,7 +438,8 @@ namespace DalvoVex
 
         /// <summary>
         /// Reads a single record of the type last set through Typ. Decoded data is kept in this
-        /// object and, for cyclic and threshold archives, is also appended to the chart.
+        /// object and, for cyclic archives, is also appended to the chart. Returns -1 when the
+        /// read fails and -4 when a cyclic record does not parse.
         /// </summary>
         public int OdczytRekorduArch(int nrRekordu, bool zamknacCom)
         {
@@ -478,7 +485,8 @@ namespace DalvoVex
                 case ArchiwaTyp.Dobowe:
                 case ArchiwaTyp.Godzinne:
                 case ArchiwaTyp.Minutowe:
-                    analizArchCykl(ramka.Odpowiedz);
+                    if (analizArchCykl(ramka.Odpowiedz) < 0)
+                        return -4;
                     WykresParametry.DodajDane(rekord);
                     break;
                 case ArchiwaTyp.Progowe1:
@@ -574,7 +582,7 @@ namespace DalvoVex
 
 
 
-        public Archiwa(int maska, ArchiwaTyp at)
+        public Archiwa(int maska, ArchiwaTyp at) : this()
         {
             this.maska = new Maska(maska, at);
         }

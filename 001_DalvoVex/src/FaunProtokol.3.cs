@@ -331,7 +331,7 @@ namespace DalvoVex
 
             p = new parametrOdczytowy();
             p.nazwa = "Wykrywanie szybkich wycieków";
-            p.iWartosc = (bytes[1] & 0x16) >> 0x04;
+            p.iWartosc = (bytes[1] & 0x30) >> 0x04;
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             parametryOdczyt.Add(p);
             p = new parametrOdczytowy();

@@ -582,9 +582,8 @@ namespace DalvoVex
                     indeks += 2;
                 }
                 p.iWartosc = 24;
-                // The shared kal array is stored, not a copy, so a later parse that fills kal also
-                // changes this parameter's value.
-                p.Wartosc = kal;
+                // A copy of kal is stored, so a later parse that fills kal leaves this value as it is.
+                p.Wartosc = kal.Clone();
                 p.typWartosci = parametrOdczytowy.TypWartosci.UINT16_TAB;
                 parametryOdczyt.Add(p);
             }
@@ -601,10 +600,8 @@ namespace DalvoVex
         {
             try
             {
-                // tabStr is created once and reused; every parameter added here points to the same
-                // array, so earlier results are overwritten by later reads.
-                if (tabStr == null)
-                    tabStr = new string[5];
+                // Each read gets its own array, so a later read leaves earlier results as they are.
+                tabStr = new string[5];
 
                 indeks = daneUzytkownikaStart + 2;
                 p = new parametrOdczytowy();
@@ -1058,12 +1055,11 @@ namespace DalvoVex
                 
 
                 ramkaOdp.Clear();
+                sb.Remove(0, sb.Length);
                 // Bytes are read until ReadByte times out, so the normal end of this test is the
                 // TimeoutException branch.
                 while ((i = portCom.ReadByte()) > -1)
                 {
-                    // sb is not cleared here, so text from earlier calls stays at the start of the
-                    // result.
                     sb.AppendFormat("{0:x} ", i);
                     ramkaOdp.Add((byte)i);
                 }

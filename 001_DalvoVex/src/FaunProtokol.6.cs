@@ -247,8 +247,8 @@ namespace DalvoVex
                 else if (parametry[7].dane[0] == 0x01)
                     d = d * 100;
 
-				// This checks the unsigned 32-bit limit, but the cast below goes to Int32, so
-				// values above 2147483647 do not keep their magnitude after the cast.
+				// This checks the unsigned 32-bit limit. The cast below goes through UInt32, so
+				// values above 2147483647 keep their bits in Int32.
 				if (d > 4294967295)
 				{
 					ostatniBlad += jezyk.zakresStalaImpulsu;
@@ -256,7 +256,7 @@ namespace DalvoVex
 					return -4;
 				}
 				
-				i = (Int32)d;
+				i = (Int32)(UInt32)d;
 
 				// The four bytes are written most significant first; the meter is given the frame
 				// in big-endian order.
@@ -572,7 +572,8 @@ namespace DalvoVex
 			{
 				// The user configuration is read first because the flow and energy units it
 				// returns, in the last field of parametryOdczyt, decide how the tariff thresholds
-				// below are scaled. This read runs without closing the port.
+				// below are scaled. This read runs without closing the port; the finally block
+				// closes it when zamknacCOM is set.
 				if (OdczytKonfiguracjiUzytkownikaObiegu(parametry[0].dane[0], false) != 0)
 				{
 					ostatniBlad = jezyk.zapisKonfiguracjiUzytkownika + ":\n" + jezyk.bladOdczytuParametrow;
@@ -808,7 +809,14 @@ namespace DalvoVex
 			{
 				ostatniBlad += ex.Message;
 				log.zapisz(ex.Message);
+				portCom.Close();
 				return -4;
+			}
+			finally
+			{
+				// The read above left the port open; a value refused after it must not keep it so.
+				if (zamknacCOM)
+					portCom.Close();
 			}
 
 			log.zapisz();

@@ -24,7 +24,7 @@ namespace DalvoVex
                 log.dodajLinie(jezyk.zapisPojemnosciArchiwow);
                 ostatniBlad = jezyk.zapisPojemnosciArchiwow + ":\n";
                 // Checked before anything is built, so a short list never reaches the port.
-                if (parametry.Count() < 12)
+                if (parametry.Count() < 13)
                 {
                     ostatniBlad += jezyk.maloParametrow;
                     log.zapisz(jezyk.maloParametrow);
@@ -91,8 +91,7 @@ namespace DalvoVex
                 parametryZapis.Add(new parametrZapisowy(ramkaPyt, 0x02));
 
                 // The final five entries are copied as raw four-byte data with no parsing. This is
-                // why at least 12 parameters are needed (8 sizes + 5 raw = 13 read): a list of
-                // exactly 12 throws out of range here and returns -2.
+                // why at least 13 parameters are needed (8 sizes + 5 raw).
                 parametryZapis.Add(new parametrZapisowy(parametry[indeks++].dane, 0x04));
 
                 parametryZapis.Add(new parametrZapisowy(parametry[indeks++].dane, 0x04));
@@ -203,12 +202,11 @@ namespace DalvoVex
                     log.zapisz(jezyk.zapisWykrywaniaAwarii + ": " + jezyk.maloParametrow);
                     return -1;
                 }
-                // Values are sent in tenths. For example, 1.5 becomes 15 and 7500 becomes 75000.
-                // The truncating cast means 1.49 becomes 14 and is rejected.
+                // Values are sent in tenths. For example, 1.5 becomes 15 and 6553.5 becomes 65535,
+                // the most the two bytes written later hold. The truncating cast means 1.49
+                // becomes 14 and is rejected.
                 i = (int)(double.Parse(parametry[4].sDana) * 10);
-                // 75000 does not fit in the two bytes written later, so the upper bits are dropped
-                // when it is sent.
-                if (i < 15 || i > 75000)
+                if (i < 15 || i > 65535)
                 {
                     ostatniBlad = jezyk.Blad(jezyk.zapisWykrywaniaAwarii, jezyk.zakresPrzeplywMaks);
                     log.zapisz(jezyk.zapisWykrywaniaAwarii + ": " + jezyk.zakresPrzeplywMaks);
@@ -315,7 +313,7 @@ namespace DalvoVex
                     return -1;
                 }
                 i = (int)(double.Parse(parametry[4].sDana) * 10);
-                if (i < 15 || i > 75000)
+                if (i < 15 || i > 65535)
                 {
                     ostatniBlad = jezyk.Blad(jezyk.zapisWykrywaniaAwarii, jezyk.zakresPrzeplywMaks);
                     log.zapisz(jezyk.zapisWykrywaniaAwarii + ": " + jezyk.zakresPrzeplywMaks);

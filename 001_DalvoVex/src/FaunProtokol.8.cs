@@ -36,6 +36,7 @@ namespace DalvoVex
                     {
                         ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.BladPredkoscDrugiegoModuluWiekszaOd9600);
                         log.dodajLinie(ostatniBlad);
+                        log.zapisz();
                         return -5;
                     }
 

@@ -123,7 +123,7 @@ namespace DalvoVex
             try
             {
                 log.dodajLinie(jezyk.ZapisUkladuTemperaturyWielopunktowej + " " + plik);
-                StreamReader rodzajWy = new StreamReader(plik);                
+                using StreamReader rodzajWy = new StreamReader(plik);
                 // Exactly 24 values are read, matching the 48 bytes sent with command 39. Lines
                 // after the 24th are ignored.
                 for (i = 0; i < 24; i++)

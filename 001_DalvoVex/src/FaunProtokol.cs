@@ -177,7 +177,7 @@ namespace DalvoVex
         {
             this.rozkaz = rozkaz;
             ramkaPyt[0] = 0x4D;
-            ramkaPyt[1] = UstawBajtInformacyjny(false, (short)daneDlugosc, adresowanie, szyfrowanie, czyWyslacHaspId);
+            ramkaPyt[1] = UstawBajtInformacyjny(false, 1, adresowanie, szyfrowanie, czyWyslacHaspId);
             if (adresowanie == 0)
                 indeks = 2;
             else if (adresowanie == 1)
@@ -636,10 +636,7 @@ namespace DalvoVex
                     szyfr[i] = (byte)(199 - i * 3);
 
                 List<byte> frame = new List<byte>(ramkaOdp);
-                if ((ramkaOdp[1] & 0x0E) == 0x02)
-                    frame.RemoveRange(ramkaOdp.Count - 2, 2);
-                else
-                    frame.RemoveRange(ramkaOdp.Count - 3, 3);
+                frame.RemoveRange(ramkaOdp.Count - 2, 2);
                 frame.RemoveRange(0, daneUzytkownikaStart + 2);
 
                 byte[] dane = frame.ToArray();

@@ -210,7 +210,7 @@ namespace DalvoVex
 		    zakresProgTaryfyTemp   	= PozaZakresem("Próg taryfy",				        "1 - 180 C"); 
 		    zakresOkresUsredniania 	= PozaZakresem("Okres uśredniania",		            "1 - 1440min."); 
 		    zakresOkresMinutowych  	= PozaZakresem("Okres zapisu danych miniutowych",	"1 - 2016min"); 
-		    zakresPrzeplywMaks     	= PozaZakresem("Przepływ maksymalny",		        "1.5 - 7 500.0 m3/h"); 
+		    zakresPrzeplywMaks     	= PozaZakresem("Przepływ maksymalny",		        "1.5 - 6 553.5 m3/h"); 
 		    zakresCzasBrakuPrzeplywu= PozaZakresem("Czas do wykrycia błędu braku przepływu","1 - 24 h"); 
 		    zakresDTBrakuPrzeplywu = PozaZakresem("Różnica temperatury do wykrycia błędu braku przepływu", "1 - 175 C");
 		    zakresBrakPrzeplywu    = PozaZakresem("Przepływ do błędu braku przepływu","1 - 60 000 dm3/h"); 
@@ -401,7 +401,7 @@ namespace DalvoVex
             zakresProgTaryfyTemp =      PozaZakresem("Tariff threshold",                     "1 - 180 C");
             zakresOkresUsredniania =    PozaZakresem("Averaging period",                     "1 - 1440min."); 
             zakresOkresMinutowych =     PozaZakresem("Minute archive logging period",        "1 - 2016min");
-            zakresPrzeplywMaks =        PozaZakresem("Maximum flow rate",                    "1.5 - 7 500.0 m3/h");
+            zakresPrzeplywMaks =        PozaZakresem("Maximum flow rate",                    "1.5 - 6 553.5 m3/h");
             zakresCzasBrakuPrzeplywu =  PozaZakresem("Time to detect no flow error",         "1 - 24 h");
             zakresDTBrakuPrzeplywu =    PozaZakresem("Temp.difference threshold to detect no flow error", "1 - 175 C");
             zakresBrakPrzeplywu =       PozaZakresem("Flow threshold to detect no flow error","1 - 60 000 dm3/h"); 
@@ -458,8 +458,7 @@ namespace DalvoVex
             TestPrzyciskowOdczyt	        = "Read the button presses counter"; 
             TestWlaczenie	                = "Test mode enable"; 
             TestWylaczenie	                = "Test mode disable"; 
-            // This text is the same as in the Polish set.
-            TrybBootowania	                = "Uruchomienie trybu bootowania UC"; 
+            TrybBootowania	                = "UC boot mode start"; 
             WykrywanieAwarii		        = "Failures detection"; 
             KasowanieBledow  		        = "Error code delete"; 
             TestMetrologii			        = "Metrology test mode"; 

@@ -53,16 +53,21 @@ namespace DalvoVex
 
             catch (Exception e)
             {
-                // If the exception came from the first constructor call, plik may be null or a
-                // writer closed earlier, and this recovery path can itself throw.
-                plik.Close();
-                plik = new StreamWriter(nazwaPliku, true);
-                plik.AutoFlush = true;
-                // The error text is appended to the buffer and written, but the buffer is not
-                // cleared, so these lines are written again on the next save.
-                sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
-                plik.Write(sb.ToString());
-                plik.Close();
+                // plik is null when the first save could not open the file. When the file cannot
+                // be opened here either, the lines stay in the buffer for a later save.
+                plik?.Close();
+                try
+                {
+                    plik = new StreamWriter(nazwaPliku, true);
+                    plik.AutoFlush = true;
+                    // The error text is appended to the buffer and written, then the buffer is
+                    // cleared, so these lines are not written again on the next save.
+                    sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
+                    plik.Write(sb.ToString());
+                    plik.Close();
+                    sb.Remove(0, sb.Length);
+                }
+                catch (Exception) { }
                 return -1;
             }
             return 0;
@@ -93,12 +98,17 @@ namespace DalvoVex
 
             catch (Exception e)
             {
-                plik.Close();
-                plik = new StreamWriter(nazwaPliku, true);
-                plik.AutoFlush = true;
-                sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
-                plik.Write(sb.ToString());
-                plik.Close();
+                plik?.Close();
+                try
+                {
+                    plik = new StreamWriter(nazwaPliku, true);
+                    plik.AutoFlush = true;
+                    sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
+                    plik.Write(sb.ToString());
+                    plik.Close();
+                    sb.Remove(0, sb.Length);
+                }
+                catch (Exception) { }
                 return -1;
             }
             return 0;

@@ -191,7 +191,7 @@ namespace DalvoVex {
         /// <summary>
         /// Writes six header lines, then one line per Czas entry. A series is written by index
         /// whenever it holds any value, so a series shorter than Czas throws here and the method
-        /// reports failure with 1.
+        /// reports failure with 1; the file is closed either way.
         /// </summary>
         internal int Zapisz(string nazwaPliku) {
             try {
@@ -200,7 +200,7 @@ namespace DalvoVex {
                 ostatniBlad = Environment.CurrentDirectory;
                 // The name is joined to the current directory with the platform's separator and
                 // any existing file is overwritten.
-                StreamWriter sw = new StreamWriter(Path.Combine(ostatniBlad, nazwaPliku), false);
+                using StreamWriter sw = new StreamWriter(Path.Combine(ostatniBlad, nazwaPliku), false);
                 sw.WriteLine(TypArchiwum);
                 // Units come from jednostki, so Inicjuj must have run before saving.
                 sw.WriteLine(jednostki.tempJedn + ";" + jednostki.mocJedn + ";" + jednostki.przeplywJedn);
@@ -230,7 +230,7 @@ namespace DalvoVex {
                     if (PrzeplywSredni.Count > 0) dane.Append(PrzeplywSredni[i]);
                     sw.WriteLine(dane.ToString());
                 }
-                // On an exception the writer is not closed here.
+                // On an exception the using declaration closes the writer.
                 sw.Close();
             } catch (Exception e) {
                 ostatniBlad = e.Message;
@@ -247,7 +247,7 @@ namespace DalvoVex {
             try {
                 ostatniBlad = "";
                 // The name is used as given, unlike Zapisz, which prefixes the current directory.
-                StreamReader sr = new StreamReader(nazwaPliku);
+                using StreamReader sr = new StreamReader(nazwaPliku);
                 TypArchiwum = sr.ReadLine();
                 // A file shorter than the six header lines makes ReadLine return null and Split
                 // throw, which ends in return 1.

@@ -364,7 +364,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Opis;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
                     indeks += 2;
                 }
                 rekord.Add(p);

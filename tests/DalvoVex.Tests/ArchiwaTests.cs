@@ -83,32 +83,38 @@ namespace DalvoVex.Tests
             // Metrology change (v1): HASP id, change kind 21, the mass volume of converter 2.
             string hasp = Convert.ToHexString("ABCDEFGH".Reverse().Select(c => (byte)c).ToArray()).PadLeft(96, '0');
             string zmianaMetro = Le(7, 4) + Czas(Dzien) + hasp + Le(1000, 4) + Le(0, 4) + "01" + "15" + new string('0', 2 * 60);
-            // User change (v1) of communication module 1 (two pulse outputs): main energy, code 2.
-            string zmianaUzytk = Le(8, 4) + Czas(Dzien) + "02" + "00" + "0C" + "5000" + new string('0', 38) + "41" + "45" + new string('0', 40);
+            // Metrology change (v0, with its record CRC16): change kind 21, 1.234 m3 of converter 1's volume.
+            string zmianaMetro0 = ZCrc(Le(6, 4) + Czas(Dzien) + new string('0', 96) + Le(1000, 4) + Le(0, 4) + "00" + "15" + "0000"
+                + new string('0', 64) + Le(1234, 4) + "0000" + "00" + Le(25, 4) + "00");
+            // User change (v1) of communication module 1 (two pulse outputs): main energy, code 0.
+            string zmianaUzytk = Le(8, 4) + Czas(Dzien) + "02" + "00" + "0C" + "5000" + new string('0', 38) + "01" + "45" + new string('0', 40);
             // Events (v0, with its record CRC16): codes 1 and 128.
             string zdarzenie = ZCrc(Le(9, 4) + Czas(Dzien) + Le(1000, 4) + Le(129, 4));
             // Threshold (v1): tariff 2 exceeded from 10:00 to 12:00.
             string progowe = Le(11, 4) + Czas(Dzien.AddHours(12)) + Czas(Dzien.AddHours(10)) + "01" + new string('0', 2 * 36);
-            // Circuit 0 reports GJ, circuit 1 GCAL, both with multiplier 2.
-            using var licznik = new LicznikNaPorcie(FaunProtokolKonfiguracjaTests.Pojemnosci + "51 00 = 00 09 00 92 E803 19000000\n51 01 = 00 09 01 92 E803 19000000\n"
-                + $"60 00 00 00 = 10 {zmianaMetro}\n60 01 00 00 = 10 {zmianaUzytk}\n60 03 00 00 = 00 {zdarzenie}\n"
+            // Circuit 0 reports GJ with multiplier 0, circuit 1 GCAL with multiplier 2.
+            using var licznik = new LicznikNaPorcie(FaunProtokolKonfiguracjaTests.Pojemnosci + "51 00 = 00 09 00 82 E803 19000000\n51 01 = 00 09 01 92 E803 19000000\n"
+                + $"60 00 00 00 = 10 {zmianaMetro}\n60 00 01 00 = 00 {zmianaMetro0}\n60 01 00 00 = 10 {zmianaUzytk}\n60 03 00 00 = 00 {zdarzenie}\n"
                 + $"60 0A 00 00 = 10 {progowe}\n60 0B 00 00 = 10 {progowe}\n", "COM7");
             var archiwa = Polacz();
             Assert.Equal(0, archiwa.OdczytKonfiguracjiMetrologicznejObiegu(0, false));
 
-            // The pulse output units follow the energy unit that the metrology read set: GJ, then GCAL.
+            // The pulse output units follow the energy unit and multiplier that the metrology read
+            // set: GJ, then GCAL.
             archiwa.Typ(1);
             Assert.Equal(0, archiwa.OdczytRekorduArch(0, false));
-            Assert.Equal(("Konf. modułu komunikacyjnego 1", "Energia główna", "1 GJ/imp"), (archiwa.sRekord()[5], archiwa.sRekord()[7], archiwa.sRekord()[8]));
+            Assert.Equal(("Konf. modułu komunikacyjnego 1", "Energia główna", "0,1 MJ/imp"), (archiwa.sRekord()[5], archiwa.sRekord()[7], archiwa.sRekord()[8]));
             Assert.Equal(0, archiwa.OdczytKonfiguracjiMetrologicznejObiegu(1, false));
             Assert.Equal(0, archiwa.OdczytRekorduArch(0, false));
-            Assert.Equal("1 Gcal/imp", archiwa.sRekord()[8]);
+            Assert.Equal("0,01 Gcal/imp", archiwa.sRekord()[8]);
 
             // The change record sets the units from its own bytes.
             archiwa.Typ(0);
             Assert.Equal(0, archiwa.OdczytRekorduArch(0, false));
             Assert.Equal(("7", "ABCDEFGH", "Objętość masowa przetwornika 2"), (archiwa.sRekord()[0], archiwa.sRekord()[3], archiwa.sRekord()[7]));
             Assert.Equal("ton", archiwa.sjRekord()[25]);
+            Assert.Equal(0, archiwa.OdczytRekorduArch(1, false));
+            Assert.Equal(("Objętość przetwornika 1", "1.234", "m3"), (archiwa.sRekord()[6], archiwa.sRekord()[20], archiwa.sjRekord()[21]));
 
             archiwa.Typ(3);
             Assert.Equal(0, archiwa.OdczytRekorduArch(0, false));

@@ -138,7 +138,7 @@ namespace DalvoVex.Tests
         [Fact]
         public void WykrywanieAwarii()
         {
-            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("5D 00 = 00 01 02 03 04 05 06 07 08 09\n5D 01 = 10 01 02 03 04 05 06 07 08 09 0A 0B 0C 0D 0E 0F 10 11 12 13 14 15 16 17\n1D = 00\n");
+            var (licznik, faun) = FaunProtokolOdczytTests.Licznik("5D 00 = 00 01 02 03 04 05 06 07 08 09\n5D 01 = 10 01 22 03 04 05 06 07 08 09 0A 0B 0C 0D 0E 0F 10 11 12 13 14 15 16 17\n1D = 00\n");
             using (licznik)
             {
                 Assert.Equal(0, faun.OdczytKonfWykrywaniaAwarii(1, true));
@@ -146,6 +146,8 @@ namespace DalvoVex.Tests
                 Assert.Equal(19, p.Count);
                 Assert.Equal(("Wartość przepływu do błędu maks. przepływu", 102.7, "m3/h"), (p[5].nazwa, p[5].dWartosc, p[5].jednostka));
                 Assert.Equal(("Czas reakcji na szybki wyciek", 51390), (p[16].nazwa, p[16].iWartosc));
+                // Bits 4 and 5 of the second flags byte: fast-leak detection mode 2.
+                Assert.Equal(2, p.Single(x => x.nazwa == "Wykrywanie szybkich wycieków").iWartosc);
 
                 Assert.Equal(0, faun.OdczytKonfWykrywaniaAwarii(0, true));
                 p = faun.parametryOdczyt;
@@ -156,6 +158,9 @@ namespace DalvoVex.Tests
                 var zapis = P((byte)0, (byte)1, (byte)1, (byte)1, "100", "24", "3", "50");
                 Assert.Equal(0, faun.ZapisKonfWykrywaniAwarii(zapis, true));
                 zapis[5] = new parametrZapisowy("49");
+                Assert.Equal(-2, faun.ZapisKonfWykrywaniAwarii(zapis, true));
+                // The maximum flow goes out in two bytes of 0.1 m3/h: 7000 m3/h does not fit.
+                (zapis[4], zapis[5]) = (new parametrZapisowy("7000"), new parametrZapisowy("24"));
                 Assert.Equal(-2, faun.ZapisKonfWykrywaniAwarii(zapis, true));
                 // Four more bytes follow from the frame buffer.
                 Assert.StartsWith("1D 00 0D E8 03 18 00 1E 00 32 00 ", licznik.Zapytania[2]);

@@ -44,7 +44,8 @@ namespace DalvoVex.Tests
         [Fact]
         public void DaneFabryczneICzas()
         {
-            using var licznik = new LicznikNaPorcie(DaneFabryczne + Czas);
+            // The factory data reply carries 256 data bytes or more, so its length takes two bytes.
+            using var licznik = new LicznikNaPorcie(DaneFabryczne.TrimEnd() + new string('0', 460) + "\n" + Czas);
             var faun = Polacz(licznik);
             SprawdzDaneFabryczne(faun);
             Assert.Equal(0, faun.OdczytCzasu());

@@ -177,7 +177,12 @@ namespace DalvoVex.Tests
                 faun.Logi = true;
                 Assert.Equal(0, faun.OdczytCzasu());
                 Assert.True(File.Exists("Log.txt"));
-                Assert.Equal(new[] { "55", "50", "55" }, licznik.Zapytania);
+                // A log file that cannot be written does not stop the read.
+                File.Delete("Log.txt");
+                Directory.CreateDirectory("Log.txt");
+                Assert.Equal(0, faun.OdczytCzasu());
+                Directory.Delete("Log.txt");
+                Assert.Equal(new[] { "55", "50", "55", "55" }, licznik.Zapytania);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace DalvoVex.Bootstrapper
 
         /// <summary>
         /// The upper bound used by AdresPoczatkowyPoprawny. It stays 0 until it is set, and with 0
-        /// only address 0 passes the check.
+        /// no address passes the check.
         /// </summary>
         public int RozmiarPamieciFlash;
 
@@ -140,7 +140,11 @@ namespace DalvoVex.Bootstrapper
             //wyślij rozkaz
             status = komunikacja.Wyslij(polecenie.ToArray());
             if (!status.Wartosc)
+            {
+                if (zamknijPort)
+                    komunikacja.Zamknij();
                 return status;
+            }
 
             //odbierz odpowiedź
             if (rozkaz == Polecenia.ZapisDoPamieci || rozkaz == Polecenia.Zakoncz)
@@ -148,12 +152,15 @@ namespace DalvoVex.Bootstrapper
             else
                 status = komunikacja.Odbierz();
             if (!status.Wartosc)
+            {
+                if (zamknijPort)
+                    komunikacja.Zamknij();
                 return status;
+            }
 
             //analiza odpowiedzi
             status = AnalizaOdpowiedzi(status.Dane, rozkaz, dlugoscDanych);
 
-            // The port is left open when sending, receiving or analysis fails before this point.
             if (zamknijPort)
                 komunikacja.Zamknij();
 
@@ -268,8 +275,15 @@ namespace DalvoVex.Bootstrapper
                 return status;
             }
 
-            // The bytes at i+1 to i+3 are read without checking that the reply is long enough, so
-            // a truncated frame throws.
+            // The frame from the start byte on must hold the command, the two length bytes, the
+            // data they count and the CRC.
+            if (i + 4 > odpowiedz.Length || i + 6 + odpowiedz[i + 2] + (odpowiedz[i + 3] << 8) > odpowiedz.Length)
+            {
+                status.Opis += "Odpowiedź niepełna!";
+                log.zapisz(status.Opis);
+                return status;
+            }
+
             if (odpowiedz[i + 1] != (byte)polecenie)
             {
                 status.Opis += "Oczekiwano odpowiedzi na polecenie " + polecenie + ", " +
@@ -281,12 +295,12 @@ namespace DalvoVex.Bootstrapper
             var dlugoscDanych = odpowiedz[i + 2] + (odpowiedz[i + 3] << 8);
             if (polecenie == Polecenia.OdczytPamieci)
             {
-                // A length mismatch is only logged. The CRC and the copy below still use the
-                // received length, not the requested one.
+                // A reply with a length other than the requested one is refused.
                 if (dlugoscDanych != dlugoscDanychSpodziewana)
                 {
                     status.Opis += "Długość danych w odpowiedzi jest inna od długości pytanej!";
-                    log.dodajLinie(status.Opis);
+                    log.zapisz(status.Opis);
+                    return status;
                 }
             }
             else
@@ -329,9 +343,9 @@ namespace DalvoVex.Bootstrapper
         /// <returns></returns>
         private bool AdresPoczatkowyPoprawny(uint adresPoczatkowy)
         {
-            // A uint can never be less than 0, so only the upper bound matters. The comparison is
-            // inclusive, so an address equal to RozmiarPamieciFlash is accepted.
-            if (adresPoczatkowy < 0 || adresPoczatkowy > RozmiarPamieciFlash)
+            // A uint can never be less than 0, so only the upper bound matters. An address equal
+            // to RozmiarPamieciFlash is already outside the memory.
+            if (adresPoczatkowy < 0 || adresPoczatkowy >= RozmiarPamieciFlash)
             {
                 log.zapisz("Bootsrapper.AdresPoczatkowyPoprawny(): adres początkowy poza dopuszczalnym zakresem");
                 return false;
