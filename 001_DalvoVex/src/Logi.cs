@@ -53,22 +53,7 @@ namespace DalvoVex
 
             catch (Exception e)
             {
-                // plik is null when the first save could not open the file. When the file cannot
-                // be opened here either, the lines stay in the buffer for a later save.
-                plik?.Close();
-                try
-                {
-                    plik = new StreamWriter(nazwaPliku, true);
-                    plik.AutoFlush = true;
-                    // The error text is appended to the buffer and written, then the buffer is
-                    // cleared, so these lines are not written again on the next save.
-                    sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
-                    plik.Write(sb.ToString());
-                    plik.Close();
-                    sb.Remove(0, sb.Length);
-                }
-                catch (Exception) { }
-                return -1;
+                return zapiszBlad(e);
             }
             return 0;
         }
@@ -98,20 +83,30 @@ namespace DalvoVex
 
             catch (Exception e)
             {
-                plik?.Close();
-                try
-                {
-                    plik = new StreamWriter(nazwaPliku, true);
-                    plik.AutoFlush = true;
-                    sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
-                    plik.Write(sb.ToString());
-                    plik.Close();
-                    sb.Remove(0, sb.Length);
-                }
-                catch (Exception) { }
-                return -1;
+                return zapiszBlad(e);
             }
             return 0;
+        }
+        /// <summary>
+        /// After a failed save: writes the pending lines and the error text, then clears the
+        /// buffer, so these lines are not written again on the next save. plik is null when the
+        /// first save could not open the file; when the file cannot be opened here either, the
+        /// lines stay in the buffer for a later save. Returns -1.
+        /// </summary>
+        private int zapiszBlad(Exception e)
+        {
+            plik?.Close();
+            try
+            {
+                plik = new StreamWriter(nazwaPliku, true);
+                plik.AutoFlush = true;
+                sb.AppendLine("Błąd zapisu do pliku!\n" + e.Message);
+                plik.Write(sb.ToString());
+                plik.Close();
+                sb.Remove(0, sb.Length);
+            }
+            catch (Exception) { }
+            return -1;
         }
         public void zamknij()
         {
