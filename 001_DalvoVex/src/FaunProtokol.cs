@@ -156,8 +156,10 @@ namespace DalvoVex
 
         private void inicjuj()
         {
-            ramkaPyt = new byte[255];
-            ramkaPytKodowana = new byte[255];
+            // The largest frame: a 9-byte header, the 65535 data bytes a two-byte length allows and the
+            // data CRC; coding may double every byte after the marker.
+            ramkaPyt = new byte[65545];
+            ramkaPytKodowana = new byte[2 * 65545];
             ramkaPytKodowana[0] = 0x4D;
 
             ramkaOdp = new List<byte>(60);
@@ -889,9 +891,9 @@ namespace DalvoVex
 
         private void ObudzOptozlacze()
         {
+            Parity pari = portCom.Parity;
             try
             {
-                Parity pari = portCom.Parity;
                 int czasNaBudzenie = (int)(0.22d * portCom.BaudRate);
                 int czasMinNiemaRuchu = (int)((1000d / portCom.BaudRate) * 260d);
                 byte[] budzik = new byte[czasNaBudzenie];
@@ -927,6 +929,7 @@ namespace DalvoVex
                 ostatniBlad = err.Message;
                 log.dodajLinie(ostatniBlad);
                 portCom.Close();
+                portCom.Parity = pari;
                 ostatniaTransmisja = DateTime.Now;
             }
           

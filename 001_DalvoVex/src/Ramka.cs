@@ -517,10 +517,10 @@ namespace DalvoVex
         /// </summary>
         internal void ObudzOptozlacze()
         {
+            //Zapisanie obecnej parzystości
+            Parity parzystoscTmp = portCom.Parity;
             try
             {
-                //Zapisanie obecnej parzystości
-                Parity parzystoscTmp = portCom.Parity;
                 //Obliczenie długości ciągu budzącego wynikającej z max. czas reakcji na sygnały dostarczone poprzez opto złącze
                 int dlugoscOpto = (int)(2.1 / (10.0 / portCom.BaudRate));
                 //Zainicjowanie odpowiedniej ilości bajtów
@@ -554,6 +554,7 @@ namespace DalvoVex
                 ostatniBlad = ex.Message;
                 log.dodajLinie(ostatniBlad);
                 portCom.Close();
+                portCom.Parity = parzystoscTmp;
                 ostatniaTransmisja = DateTime.Now;
             }
         }

@@ -218,10 +218,10 @@ namespace DalvoVex.Bootstrapper
         /// </summary>
         private void OptoBudzenie()
         {
+            //Zapisanie obecnej parzystości
+            Parity parzystoscTmp = portCom.Parity;
             try
             {
-                //Zapisanie obecnej parzystości
-                Parity parzystoscTmp = portCom.Parity;
                 //Obliczenie długości ciągu budzącego wynikającej z max. czas reakcji na sygnały dostarczone poprzez opto złącze
                 int dlugoscOpto = (int)(2.1 / (10.0 / portCom.BaudRate));
                 //Zainicjowanie odpowiedniej ilości bajtów
@@ -254,6 +254,7 @@ namespace DalvoVex.Bootstrapper
             {
                 logi.dodajLinie(ex.Message);
                 portCom.Close();
+                portCom.Parity = parzystoscTmp;
                 ostatniaTransmisja = DateTime.Now;
             }
         }
