@@ -82,7 +82,7 @@ namespace DalvoVex
 
             p = new parametrOdczytowy();
             p.nazwa = "Nr przetwornika";
-            p.iWartosc = (byte)ramkaOdp[indeks++];
+            p.iWartosc = ramkaOdp[indeks++];
             // Shown one-based: a stored 0 is displayed as "1", while iWartosc keeps the raw byte.
             p.sWartosc = (p.iWartosc + 1).ToString();
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;

@@ -566,7 +566,7 @@ namespace DalvoVex
             // The CRC covers the 20 data bytes from daneUzytkownikaStart+2 up to the CRC field:
             // 4+4+4+4+4. The stored value is read low byte first. A mismatch is only reported in
             // the text, and the method still returns 0.
-            if (p.iWartosc != (int)CRC.crc16(ramkaOdp, daneUzytkownikaStart + 2, indeks - daneUzytkownikaStart - 2))
+            if (p.iWartosc != CRC.crc16(ramkaOdp, daneUzytkownikaStart + 2, indeks - daneUzytkownikaStart - 2))
                 p.sWartosc = "CRC Błąd";
             else
                 p.sWartosc = "CRC OK";

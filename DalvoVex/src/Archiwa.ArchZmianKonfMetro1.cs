@@ -23,7 +23,7 @@ namespace DalvoVex
             // Four bytes are read least significant first. For example, bytes 10 27 00 00 (hex)
             // give 0x2710 = 10000. When the top byte is 0x80 or higher, the shift makes the result
             // negative as Int32.
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
             indeks += 4; rekord.Add(p);
@@ -31,7 +31,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Data wystąpienia";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = czasObliczData(p.iWartosc);
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
 
@@ -40,7 +40,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Godzina wystąpienia";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = dt.ToString("HH:mm");
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
 
@@ -67,7 +67,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Czas pracy przelicznika";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
             p.jednostka = "h";
@@ -79,7 +79,7 @@ namespace DalvoVex
 
             p.nazwa = "Czas pracy z błędem";
             p.jednostka = "h";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
 
@@ -222,7 +222,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "En główna";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -237,7 +237,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Obj główna";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -247,7 +247,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Obj przetwonik 2";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -257,7 +257,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Obj masowa przetwonik 1";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -267,7 +267,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Obj masowa przetwornik 2";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -277,7 +277,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "En rejestru chłodu";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -287,7 +287,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Obj rejestru chłodu";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -297,7 +297,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "En taryfa 1.";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -307,7 +307,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Objętość taryfa 1.";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -317,7 +317,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "En taryfa 2.";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -327,14 +327,14 @@ namespace DalvoVex
             p = new parametrOdczytowy();
 
             p.nazwa = "Obj taryfa 2.";
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
             p = new parametrOdczytowy();
 
-            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
 
             p.typWartosci = parametrOdczytowy.TypWartosci.INT;
 
@@ -530,7 +530,7 @@ namespace DalvoVex
             p.nazwa = "Stała impulsu";
             // The raw value is scaled by the unit chosen in bit 2 of byte d. A value of 125 gives
             // 12.5 dm3/imp when the bit is 0, or 1.25 imp/dm3 when the bit is 1.
-            p.dWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + (Int32)ramkaOdp[indeks];
+            p.dWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             switch ((ramkaOdp[d] & 0x04)>>2)
             {
                 case 0: p.jednostka = "dm3/imp"; p.dWartosc /= 10; p.sWartosc = p.dWartosc.ToString("f1"); break;

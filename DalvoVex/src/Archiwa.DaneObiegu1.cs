@@ -46,7 +46,7 @@ namespace DalvoVex
                 if ((ramkaOdp[indeksKonf + 1] & 2) > 0)
                 {
                     CzasAutoZmiana = true;
-                    if (dt.IsDaylightSavingTime() == true)
+                    if (dt.IsDaylightSavingTime())
                     {
                         dt = dt.AddHours(1);
                         // ToShortDateString and ToShortTimeString follow the current culture, so
@@ -670,7 +670,7 @@ namespace DalvoVex
                 dt = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(czas);
                 // An hour is added only when automatic adjustment is on and the moment falls
                 // inside local daylight saving. Any other timestamp stays as stored.
-                if (CzasAutoZmiana == true && dt.IsDaylightSavingTime() == true) dt = dt.AddHours(1);
+                if (CzasAutoZmiana && dt.IsDaylightSavingTime()) dt = dt.AddHours(1);
                 return dt.ToString();
             }
             else return "0";
@@ -685,7 +685,7 @@ namespace DalvoVex
             if (czas > 0)
             {
                 dt = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(czas);
-                if (CzasAutoZmiana == true && dt.IsDaylightSavingTime() == true) dt = dt.AddHours(1);
+                if (CzasAutoZmiana && dt.IsDaylightSavingTime()) dt = dt.AddHours(1);
                 return dt.ToString("yyyy-MM-dd");
             }
             else return "0";

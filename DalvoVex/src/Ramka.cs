@@ -132,49 +132,49 @@ namespace DalvoVex
         {
             if (wersjaRozkazu == 1)
             {
-                EnDod = ((mask & 4) > 0) ? true : false;
-                EnTar1 = ((mask & 8) > 0) ? true : false;
-                EnTar2 = ((mask & 16) > 0) ? true : false;
-                ObjDod = ((mask & 64) > 0) ? true : false;
-                ObjTar1 = ((mask & 128) > 0) ? true : false;
-                ObjTar2 = ((mask & 256) > 0) ? true : false;
-                ObjMas = ((mask & 512) > 0) ? true : false;
-                TempZas = ((mask & 1024) > 0) ? true : false;
-                TempPow = ((mask & 2048) > 0) ? true : false;
-                TempRoz = ((mask & 4096) > 0) ? true : false;
-                PrzeplChwil = ((mask & 8192) > 0) ? true : false;
-                PrzeplChwil2 = ((mask & 16384) > 0) ? true : false;
-                RozPrzepChwil = ((mask & 32768) > 0) ? true : false;
-                MoChwil = ((mask & 65536) > 0) ? true : false;
-                KodBleduPrzet1Przel1 = ((mask & 131072) > 0) ? true : false;
-                KodBleduPrzet2 = ((mask & 262144) > 0) ? true : false;
-                Wd1 = ((mask & 524288) > 0) ? true : false;
-                Wd2 = ((mask & 1048576) > 0) ? true : false;
-                Wd3 = ((mask & 2097152) > 0) ? true : false;
-                Wd4 = ((mask & 4194304) > 0) ? true : false;
-                TestMetr = ((mask & 8388608) > 0) ? true : false;
-                TestWysw = ((mask & 16777216) > 0) ? true : false;
+                EnDod = (mask & 4) > 0;
+                EnTar1 = (mask & 8) > 0;
+                EnTar2 = (mask & 16) > 0;
+                ObjDod = (mask & 64) > 0;
+                ObjTar1 = (mask & 128) > 0;
+                ObjTar2 = (mask & 256) > 0;
+                ObjMas = (mask & 512) > 0;
+                TempZas = (mask & 1024) > 0;
+                TempPow = (mask & 2048) > 0;
+                TempRoz = (mask & 4096) > 0;
+                PrzeplChwil = (mask & 8192) > 0;
+                PrzeplChwil2 = (mask & 16384) > 0;
+                RozPrzepChwil = (mask & 32768) > 0;
+                MoChwil = (mask & 65536) > 0;
+                KodBleduPrzet1Przel1 = (mask & 131072) > 0;
+                KodBleduPrzet2 = (mask & 262144) > 0;
+                Wd1 = (mask & 524288) > 0;
+                Wd2 = (mask & 1048576) > 0;
+                Wd3 = (mask & 2097152) > 0;
+                Wd4 = (mask & 4194304) > 0;
+                TestMetr = (mask & 8388608) > 0;
+                TestWysw = (mask & 16777216) > 0;
             }
             else
             {
-                EnDod = ((mask & 4) > 0) ? true : false;
-                EnTar1 = ((mask & 8) > 0) ? true : false;
-                EnTar2 = ((mask & 16) > 0) ? true : false;
-                ObjDod = ((mask & 64) > 0) ? true : false;
-                ObjTar1 = ((mask & 128) > 0) ? true : false;
-                ObjTar2 = ((mask & 256) > 0) ? true : false;
-                TempZas = ((mask & 512) > 0) ? true : false;
-                TempPow = ((mask & 1024) > 0) ? true : false;
-                TempRoz = ((mask & 2048) > 0) ? true : false;
-                PrzeplChwil = ((mask & 4096) > 0) ? true : false;
-                MoChwil = ((mask & 8192) > 0) ? true : false;
-                KodBledu = ((mask & 16384) > 0) ? true : false;
-                Wd1 = ((mask & 32768) > 0) ? true : false;
-                Wd2 = ((mask & 65536) > 0) ? true : false;
-                Wd3 = ((mask & 131072) > 0) ? true : false;
-                Wd4 = ((mask & 262144) > 0) ? true : false;
-                TestMetr = ((mask & 524288) > 0) ? true : false;
-                TestWysw = ((mask & 1048576) > 0) ? true : false;
+                EnDod = (mask & 4) > 0;
+                EnTar1 = (mask & 8) > 0;
+                EnTar2 = (mask & 16) > 0;
+                ObjDod = (mask & 64) > 0;
+                ObjTar1 = (mask & 128) > 0;
+                ObjTar2 = (mask & 256) > 0;
+                TempZas = (mask & 512) > 0;
+                TempPow = (mask & 1024) > 0;
+                TempRoz = (mask & 2048) > 0;
+                PrzeplChwil = (mask & 4096) > 0;
+                MoChwil = (mask & 8192) > 0;
+                KodBledu = (mask & 16384) > 0;
+                Wd1 = (mask & 32768) > 0;
+                Wd2 = (mask & 65536) > 0;
+                Wd3 = (mask & 131072) > 0;
+                Wd4 = (mask & 262144) > 0;
+                TestMetr = (mask & 524288) > 0;
+                TestWysw = (mask & 1048576) > 0;
             }
         }
     }

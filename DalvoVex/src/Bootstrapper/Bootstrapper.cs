@@ -1,4 +1,3 @@
-using DalvoVex.Bootstrapper;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;

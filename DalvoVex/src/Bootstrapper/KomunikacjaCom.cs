@@ -68,7 +68,7 @@ namespace DalvoVex.Bootstrapper
             Status tmp = new Status();
             try
             {
-                if (portCom.IsOpen == false)
+                if (!portCom.IsOpen)
                 {
                     tmp.Wartosc = false;
                     tmp.Opis = "Wyslij(): port com zamknięty!";
