@@ -115,10 +115,10 @@ namespace DalvoVex {
                 r.RemoveRange(0, daneUzytkownikaStart + 2);
                 byte[] dane = r.ToArray();
                 byte[] dane_szyfrowane = new byte[dane.Length];
-                apVmpc szyfr = new apVmpc();
+                apVmpc vmpc = new apVmpc();
                 byte[] stala = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-                szyfr.setupKSA(stala, klucz);
-                szyfr.crypt(dane, ref dane_szyfrowane, (short)dane.Length);
+                vmpc.setupKSA(stala, klucz);
+                vmpc.crypt(dane, ref dane_szyfrowane, (short)dane.Length);
                 for (int i = 0; i < dane_szyfrowane.Length; i++) {
                     // Decrypted bytes are written back starting at daneUzytkownikaStart, so they
                     // overwrite the two clear bytes and everything after them shifts two places

@@ -227,25 +227,25 @@ namespace DalvoVex
                 for (int i = 2; i < 16; i++)
                     szyfr[i] = (byte)(199 - i * 3);
 
-                int oldIndeks = k + 2;
+                int przesuniecie = k + 2;
                 indeks += 2;
 
                 List<byte> shortFrame = new List<byte>(ramkaPyt);
-                shortFrame.RemoveRange(0, oldIndeks);
+                shortFrame.RemoveRange(0, przesuniecie);
 
                 byte[] dane = shortFrame.ToArray();
 
-                byte[] buforCrypt = new byte[indeks - oldIndeks];
+                byte[] buforCrypt = new byte[indeks - przesuniecie];
 
-                apVmpc test = new apVmpc();
-                byte[] precrypt = new byte[16]; // placeholder klucza
+                apVmpc vmpc = new apVmpc();
+                byte[] stala = new byte[16]; // placeholder klucza
 
-                test.setupKSA(precrypt, szyfr);
-                test.crypt(dane, ref buforCrypt, (short)(indeks - oldIndeks));
+                vmpc.setupKSA(stala, szyfr);
+                vmpc.crypt(dane, ref buforCrypt, (short)(indeks - przesuniecie));
 
                 for (int i = 0; i < buforCrypt.Length; i++)
                 {
-                    ramkaPyt[oldIndeks + i] = buforCrypt[i];
+                    ramkaPyt[przesuniecie + i] = buforCrypt[i];
                 }
             }
 
@@ -367,25 +367,25 @@ namespace DalvoVex
                 for (int i = 2; i < 16; i++)
                     szyfr[i] = (byte)(199 - i * 3);
 
-                int oldIndeks = k + 2;
+                int przesuniecie = k + 2;
                 indeks += 2;
 
                 List<byte> shortFrame = new List<byte>(ramkaPyt);
-                shortFrame.RemoveRange(0, oldIndeks);
+                shortFrame.RemoveRange(0, przesuniecie);
 
                 byte[] dane = shortFrame.ToArray();
 
-                byte[] buforCrypt = new byte[indeks - oldIndeks];
+                byte[] buforCrypt = new byte[indeks - przesuniecie];
 
-                apVmpc test = new apVmpc();
-                byte[] precrypt = new byte[16]; // placeholder klucza
+                apVmpc vmpc = new apVmpc();
+                byte[] stala = new byte[16]; // placeholder klucza
 
-                test.setupKSA(precrypt, szyfr);
-                test.crypt(dane, ref buforCrypt, (short)(indeks - oldIndeks));
+                vmpc.setupKSA(stala, szyfr);
+                vmpc.crypt(dane, ref buforCrypt, (short)(indeks - przesuniecie));
 
                 for (int i = 0; i < buforCrypt.Length; i++)
                 {
-                    ramkaPyt[oldIndeks + i] = buforCrypt[i];
+                    ramkaPyt[przesuniecie + i] = buforCrypt[i];
                 }
             }
 
@@ -645,11 +645,11 @@ namespace DalvoVex
 
                 byte[] buforCrypt = new byte[dane.Length];
 
-                apVmpc test = new apVmpc();
-                byte[] precrypt = new byte[16]; // placeholder klucza
+                apVmpc vmpc = new apVmpc();
+                byte[] stala = new byte[16]; // placeholder klucza
 
-                test.setupKSA(precrypt, szyfr);
-                test.crypt(dane, ref buforCrypt, (short)dane.Length);
+                vmpc.setupKSA(stala, szyfr);
+                vmpc.crypt(dane, ref buforCrypt, (short)dane.Length);
 
                 for (int i = 0; i < buforCrypt.Length; i++)
                 {
@@ -891,7 +891,7 @@ namespace DalvoVex
 
         private void ObudzOptozlacze()
         {
-            Parity pari = portCom.Parity;
+            Parity parzystoscTmp = portCom.Parity;
             try
             {
                 int czasNaBudzenie = (int)(0.22d * portCom.BaudRate);
@@ -902,26 +902,22 @@ namespace DalvoVex
                 if (!portCom.IsOpen)
                     portCom.Open();
 
-                DateTime czas1 = DateTime.Now;
-                DateTime t1, t2;
-                t2 = t1 = czas1;
-
                 if ((DateTime.Now - ostatniaTransmisja).TotalMilliseconds > czasMinNiemaRuchu)
                 {
                     Thread.Sleep((int)((1000d / portCom.BaudRate) * 70d) + 10);
 
                     portCom.Parity = Parity.None;
 
-                    t1 = DateTime.Now;
+                    DateTime poczatekBudzenia = DateTime.Now;
                     portCom.Write(budzik, 0, czasNaBudzenie);
 
-                    t2 = DateTime.Now;
-                    k = 2200 - (int)(t2 - t1).TotalMilliseconds;
+                    DateTime koniecBudzenia = DateTime.Now;
+                    k = 2200 - (int)(koniecBudzenia - poczatekBudzenia).TotalMilliseconds;
                     if (k > 0)
                         Thread.Sleep(k);
 
                     Thread.Sleep((int)((1000d / portCom.BaudRate) * 33d) + 1);
-                    portCom.Parity = pari;
+                    portCom.Parity = parzystoscTmp;
                 }
             }
             catch (Exception err)
@@ -929,7 +925,7 @@ namespace DalvoVex
                 ostatniBlad = err.Message;
                 log.dodajLinie(ostatniBlad);
                 portCom.Close();
-                portCom.Parity = pari;
+                portCom.Parity = parzystoscTmp;
                 ostatniaTransmisja = DateTime.Now;
             }
           

@@ -385,15 +385,15 @@ namespace DalvoVex
                 List<byte> szyfrowane = new List<byte>(pytanie);
                 szyfrowane.RemoveRange(0, przesuniecie);
                 byte[] szyfrowaneArray = szyfrowane.ToArray();
-                byte[] odszyfrowaneArray = new byte[indeks - przesuniecie];
-                apVmpc cypher2 = new apVmpc();
-                byte[] key119 = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-                cypher2.setupKSA(key119, p1);
-                cypher2.crypt(szyfrowaneArray, ref odszyfrowaneArray, (short)(indeks - przesuniecie));
+                byte[] zaszyfrowaneArray = new byte[indeks - przesuniecie];
+                apVmpc vmpc = new apVmpc();
+                byte[] stala = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+                vmpc.setupKSA(stala, p1);
+                vmpc.crypt(szyfrowaneArray, ref zaszyfrowaneArray, (short)(indeks - przesuniecie));
 
-                for (i = 0; i < odszyfrowaneArray.Length; i++)
+                for (i = 0; i < zaszyfrowaneArray.Length; i++)
                 {
-                    pytanie[przesuniecie + i] = odszyfrowaneArray[i];
+                    pytanie[przesuniecie + i] = zaszyfrowaneArray[i];
                 }
             }
             //Obliczenie CRC danych, poczynając od bajtu rozkazu
@@ -485,17 +485,17 @@ namespace DalvoVex
 
                 int przesuniecie = pom + 2;
                 indeks += 2;
-                List<byte> ListaTmp = new List<byte>(pytanie);
-                ListaTmp.RemoveRange(0, przesuniecie);
-                byte[] tmp1 = ListaTmp.ToArray();
-                byte[] tmp2 = new byte[indeks - przesuniecie];
-                apVmpc cypher2 = new apVmpc();
-                byte[] key119 = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-                cypher2.setupKSA(key119, p1);
-                cypher2.crypt(tmp1, ref tmp2, (short)(indeks - przesuniecie));
+                List<byte> szyfrowane = new List<byte>(pytanie);
+                szyfrowane.RemoveRange(0, przesuniecie);
+                byte[] szyfrowaneArray = szyfrowane.ToArray();
+                byte[] zaszyfrowaneArray = new byte[indeks - przesuniecie];
+                apVmpc vmpc = new apVmpc();
+                byte[] stala = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+                vmpc.setupKSA(stala, p1);
+                vmpc.crypt(szyfrowaneArray, ref zaszyfrowaneArray, (short)(indeks - przesuniecie));
 
-                for (i = 0; i < tmp2.Length; i++)
-                    pytanie[przesuniecie + i] = tmp2[i];
+                for (i = 0; i < zaszyfrowaneArray.Length; i++)
+                    pytanie[przesuniecie + i] = zaszyfrowaneArray[i];
             }
             //Obliczenie CRC danych, poczynając od bajtu rozkazu
             pytanie[indeks++] = (CRC.crc8(pytanie, pom, daneDlugosc));
@@ -524,26 +524,21 @@ namespace DalvoVex
                 //Obliczenie długości ciągu budzącego wynikającej z max. czas reakcji na sygnały dostarczone poprzez opto złącze
                 int dlugoscOpto = (int)(2.1 / (10.0 / portCom.BaudRate));
                 //Zainicjowanie odpowiedniej ilości bajtów
-                byte[] t = new byte[dlugoscOpto];
+                byte[] budzik = new byte[dlugoscOpto];
                 //Powielenie znaku budzącego
                 for (i = 0; i < dlugoscOpto; i++)
-                    t[i] = 0x55;
+                    budzik[i] = 0x55;
                 //Jeżeli złącze nie jest otwarte to je otwórz
                 if (!portCom.IsOpen)
                     portCom.Open();
                 //Jeżeli od ostatniej transmisji minął czas 320 znaków, ustaw odpowiednią parzystość i wyślij ciąg
-                DateTime tmp;
-                DateTime tmp1;
-                DateTime tmp2;
-                DateTime tmp3;
-                tmp = tmp1 = tmp2 = tmp3 = DateTime.Now;
                 if ((DateTime.Now - ostatniaTransmisja).TotalMilliseconds > (int)(1000.0 / portCom.BaudRate * 320))
                 {
                     portCom.Parity = Parity.None;
-                    tmp2 = DateTime.Now;
-                    portCom.Write(t, 0, dlugoscOpto);
-                    tmp3 = DateTime.Now;
-                    System.Threading.Thread.Sleep(2100 - (int)(tmp3 - tmp2).TotalMilliseconds);
+                    DateTime poczatekBudzenia = DateTime.Now;
+                    portCom.Write(budzik, 0, dlugoscOpto);
+                    DateTime koniecBudzenia = DateTime.Now;
+                    System.Threading.Thread.Sleep(2100 - (int)(koniecBudzenia - poczatekBudzenia).TotalMilliseconds);
                     System.Threading.Thread.Sleep((int)(1000.0 / portCom.BaudRate * 33) + 1);
                     //Przywrócenie parzystości do stanu poprzedniego po opto budzeniu
                     portCom.Parity = parzystoscTmp;

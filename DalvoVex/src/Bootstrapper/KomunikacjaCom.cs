@@ -65,15 +65,15 @@ namespace DalvoVex.Bootstrapper
         /// <returns>Sygnalizuje ewentualny wyjątek.</returns>
         public Status Wyslij(byte[] dane)
         {
-            Status tmp = new Status();
+            Status status = new Status();
             try
             {
                 if (!portCom.IsOpen)
                 {
-                    tmp.Wartosc = false;
-                    tmp.Opis = "Wyslij(): port com zamknięty!";
-                    logi.zapisz(tmp.Opis);
-                    return tmp;
+                    status.Wartosc = false;
+                    status.Opis = "Wyslij(): port com zamknięty!";
+                    logi.zapisz(status.Opis);
+                    return status;
                 }
 
                 if (OptoZlacze)
@@ -83,14 +83,14 @@ namespace DalvoVex.Bootstrapper
             catch (Exception ex)
             {
                 ostatniaTransmisja = DateTime.Now;
-                tmp.Wartosc = false;
-                tmp.Opis = "Wyslij(): " + ex.Message;
-                logi.zapisz(tmp.Opis);
-                return tmp;
+                status.Wartosc = false;
+                status.Opis = "Wyslij(): " + ex.Message;
+                logi.zapisz(status.Opis);
+                return status;
             }
             ostatniaTransmisja = DateTime.Now;
             logi.zapisz("Wyslij() Ok.");
-            return tmp;
+            return status;
         }
         /// <summary>
         /// Metoda pobiera dane z szeregowego bufora odbiorczego.
@@ -98,7 +98,7 @@ namespace DalvoVex.Bootstrapper
         /// <returns>Tablica bajtów</returns>
         public Status Odbierz()
         {
-            Status pom = new Status();
+            Status status = new Status();
             try
             {
                 odpowiedz.Clear();
@@ -107,37 +107,37 @@ namespace DalvoVex.Bootstrapper
                     odpowiedz.Add((byte)dana);
                 }
                 ostatniaTransmisja = DateTime.Now;
-                pom.Dane = odpowiedz.ToArray();
+                status.Dane = odpowiedz.ToArray();
                 logi.zapisz("Odbierz(): odebrano " + odpowiedz.Count);
-                return pom;
+                return status;
             }
             catch (TimeoutException)
             {
                 if (odpowiedz.Count > 0)
                 {
                     ostatniaTransmisja = DateTime.Now;
-                    pom.Dane = odpowiedz.ToArray();
+                    status.Dane = odpowiedz.ToArray();
                     logi.zapisz("Odbierz(): odebrano " + odpowiedz.Count);
-                    return pom;
+                    return status;
                 }
                 else
                 {
-                    pom.Dane = null;
-                    pom.Opis = "Odbierz(): brak danych!";
-                    logi.zapisz(pom.Opis);
-                    pom.Wartosc = false;
-                    return pom;
+                    status.Dane = null;
+                    status.Opis = "Odbierz(): brak danych!";
+                    logi.zapisz(status.Opis);
+                    status.Wartosc = false;
+                    return status;
                 }
             }
             catch (Exception ex)
             {
                 ostatniaTransmisja = DateTime.Now;
 
-                pom.Dane = odpowiedz.ToArray();
-                pom.Wartosc = false;
-                pom.Opis = "Odbierz(): " + ex.Message;
-                logi.zapisz(pom.Opis);
-                return pom;
+                status.Dane = odpowiedz.ToArray();
+                status.Wartosc = false;
+                status.Opis = "Odbierz(): " + ex.Message;
+                logi.zapisz(status.Opis);
+                return status;
             }
         }
         /// <summary>
@@ -146,7 +146,7 @@ namespace DalvoVex.Bootstrapper
         /// <returns>Tablica bajtów</returns>
         public Status Odbierz(byte[] oczekiwanyZnak)
         {
-            Status pom = new Status();
+            Status status = new Status();
             try
             {
                 odpowiedz.Clear();
@@ -155,42 +155,42 @@ namespace DalvoVex.Bootstrapper
                     odpowiedz.Add((byte)dana);
                     if (oczekiwanyZnak.Any(t => dana == t))
                     {
-                        pom.Dane = odpowiedz.ToArray();
-                        return pom;
+                        status.Dane = odpowiedz.ToArray();
+                        return status;
                     }
                 }
                 ostatniaTransmisja = DateTime.Now;
-                pom.Dane = odpowiedz.ToArray();
+                status.Dane = odpowiedz.ToArray();
                 logi.zapisz("Odbierz(): odebrano " + odpowiedz.Count);
-                return pom;
+                return status;
             }
             catch (TimeoutException)
             {
                 if (odpowiedz.Count > 0)
                 {
                     ostatniaTransmisja = DateTime.Now;
-                    pom.Dane = odpowiedz.ToArray();
+                    status.Dane = odpowiedz.ToArray();
                     logi.zapisz("Odbierz(): odebrano " + odpowiedz.Count);
-                    return pom;
+                    return status;
                 }
                 else
                 {
-                    pom.Dane = null;
-                    pom.Opis = "Odbierz(): brak danych!";
-                    logi.zapisz(pom.Opis);
-                    pom.Wartosc = false;
-                    return pom;
+                    status.Dane = null;
+                    status.Opis = "Odbierz(): brak danych!";
+                    logi.zapisz(status.Opis);
+                    status.Wartosc = false;
+                    return status;
                 }
             }
             catch (Exception ex)
             {
                 ostatniaTransmisja = DateTime.Now;
 
-                pom.Dane = odpowiedz.ToArray();
-                pom.Wartosc = false;
-                pom.Opis = "Odbierz(): " + ex.Message;
-                logi.zapisz(pom.Opis);
-                return pom;
+                status.Dane = odpowiedz.ToArray();
+                status.Wartosc = false;
+                status.Opis = "Odbierz(): " + ex.Message;
+                logi.zapisz(status.Opis);
+                return status;
             }
         }
 
@@ -225,26 +225,21 @@ namespace DalvoVex.Bootstrapper
                 //Obliczenie długości ciągu budzącego wynikającej z max. czas reakcji na sygnały dostarczone poprzez opto złącze
                 int dlugoscOpto = (int)(2.1 / (10.0 / portCom.BaudRate));
                 //Zainicjowanie odpowiedniej ilości bajtów
-                byte[] t = new byte[dlugoscOpto];
+                byte[] budzik = new byte[dlugoscOpto];
                 //Powielenie znaku budzącego
                 for (int i = 0; i < dlugoscOpto; i++)
-                    t[i] = 0x55;
+                    budzik[i] = 0x55;
                 //Jeżeli złącze nie jest otwarte to je otwórz
                 if (!portCom.IsOpen)
                     portCom.Open();
                 //Jeżeli od ostatniej transmisji minął czas 320 znaków, ustaw odpowiednią parzystość i wyślij ciąg
-                DateTime tmp;
-                DateTime tmp1;
-                DateTime tmp2;
-                DateTime tmp3;
-                tmp = tmp1 = tmp2 = tmp3 = DateTime.Now;
                 if ((DateTime.Now - ostatniaTransmisja).TotalMilliseconds > (int)(1000.0 / portCom.BaudRate * 320))
                 {
                     portCom.Parity = Parity.None;
-                    tmp2 = DateTime.Now;
-                    portCom.Write(t, 0, dlugoscOpto);
-                    tmp3 = DateTime.Now;
-                    Thread.Sleep(2100 - (int)(tmp3 - tmp2).TotalMilliseconds);
+                    DateTime poczatekBudzenia = DateTime.Now;
+                    portCom.Write(budzik, 0, dlugoscOpto);
+                    DateTime koniecBudzenia = DateTime.Now;
+                    Thread.Sleep(2100 - (int)(koniecBudzenia - poczatekBudzenia).TotalMilliseconds);
                     Thread.Sleep((int)(1000.0 / portCom.BaudRate * 33) + 1);
                     //Przywrócenie parzystości do stanu poprzedniego po opto budzeniu
                     portCom.Parity = parzystoscTmp;
