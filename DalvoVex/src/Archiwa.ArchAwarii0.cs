@@ -51,7 +51,7 @@ namespace DalvoVex
             // The date and time share the same four bytes, so indeks is advanced only after the
             // time entry.
             p.Wartosc = dt;
-            p.typWartosci = parametrOdczytowy.TypWartosci.DATETIME;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DATE_TIME;
             rekordyAwarii[i][j++] = p;
 
             p = new parametrOdczytowy();

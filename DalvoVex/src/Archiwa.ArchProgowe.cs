@@ -282,7 +282,7 @@ namespace DalvoVex
             // 10000. A top byte of 0x80 or more overflows int and the value comes out negative.
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             indeks += 4;
             rekord.Add(p);
 
@@ -295,7 +295,7 @@ namespace DalvoVex
             p.nazwa = "Czas ustąpienia przekroczenia progu taryfy";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = czasOblicz(p.iWartosc);
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -303,7 +303,7 @@ namespace DalvoVex
             p.nazwa = "Czas wystąpienia przekroczenia progu taryfy";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = czasOblicz(p.iWartosc);
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -313,7 +313,7 @@ namespace DalvoVex
             // give tariff 1.
             p.iWartosc = (ramkaOdp[indeks++] & 0x7f) + 1;
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
 
             p = new parametrOdczytowy();
@@ -321,7 +321,7 @@ namespace DalvoVex
             p.jednostka = "h";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -330,7 +330,7 @@ namespace DalvoVex
             p.jednostka = "h";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -342,7 +342,7 @@ namespace DalvoVex
             // count and multiplier.
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
             p.jednostka = jednostkiMnozniki.energiaJedn;
-            p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             rekord.Add(p);
             indeks += 4;
 
@@ -353,7 +353,7 @@ namespace DalvoVex
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
             p.jednostka = "m3";
             // Volume uses the same multiplier and rounding format as the tariff volume below.
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -384,7 +384,7 @@ namespace DalvoVex
                     p.jednostka = "C";
                     break;
             }
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 2;
 
@@ -395,7 +395,7 @@ namespace DalvoVex
             p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
             p.jednostka = jednostkiMnozniki.energiaJedn;
-            p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             rekord.Add(p);
             indeks += 4;
 
@@ -405,7 +405,7 @@ namespace DalvoVex
             p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
             p.jednostka = "m3";
-            p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             rekord.Add(p);
             indeks += 4;
 
@@ -414,7 +414,7 @@ namespace DalvoVex
             p.nazwa = "Sumaryczny czas trwania przekroczenia progu ";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             p.jednostka = "h";
             rekord.Add(p);
             indeks += 4;
@@ -422,7 +422,7 @@ namespace DalvoVex
             p = new parametrOdczytowy();
             p.nazwa = "crc16 rekordu";
             p.iWartosc = (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             // The CRC covers every record byte from the record number up to, but not including,
             // the CRC field itself, so the length is indeks minus the start offset.
             if (p.iWartosc != CRC.crc16(ramkaOdp, daneUzytkownikaStart + 2, indeks - daneUzytkownikaStart - 2))
@@ -453,7 +453,7 @@ namespace DalvoVex
             p.nazwa = "Nr rekordu";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             indeks += 4;
             rekord.Add(p);
 
@@ -464,7 +464,7 @@ namespace DalvoVex
             p.nazwa = "Czas ustąpienia przekroczenia progu taryfy";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = czasOblicz(p.iWartosc);
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -472,7 +472,7 @@ namespace DalvoVex
             p.nazwa = "Czas wystąpienia przekroczenia progu taryfy";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = czasOblicz(p.iWartosc);
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -480,7 +480,7 @@ namespace DalvoVex
             p.nazwa = "Nr taryfy";
             p.iWartosc = (ramkaOdp[indeks++] & 0x7f) + 1;
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
 
             p = new parametrOdczytowy();
@@ -488,7 +488,7 @@ namespace DalvoVex
             p.jednostka = "h";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -497,7 +497,7 @@ namespace DalvoVex
             p.jednostka = "h";
             p.iWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
             p.sWartosc = p.iWartosc.ToString();
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -511,7 +511,7 @@ namespace DalvoVex
             p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie) + i.ToString().PadLeft(4, '0');
             p.jednostka = jednostkiMnozniki.energiaJedn;
-            p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             rekord.Add(p);
             // Six bytes, not four, so every offset after this differs from version 0.
             indeks += 6;
@@ -522,7 +522,7 @@ namespace DalvoVex
             p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
             p.jednostka = jednostkiMnozniki.objetoscJedn;
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 4;
 
@@ -556,7 +556,7 @@ namespace DalvoVex
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     break;
             }
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             rekord.Add(p);
             indeks += 2;
 
@@ -567,7 +567,7 @@ namespace DalvoVex
             p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie) + i.ToString().PadLeft(4, '0');
             p.jednostka = jednostkiMnozniki.energiaJedn;
-            p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             rekord.Add(p);
             indeks += 6;
 
@@ -577,7 +577,7 @@ namespace DalvoVex
             p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
             p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
             p.jednostka = jednostkiMnozniki.objetoscJedn;
-            p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+            p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             rekord.Add(p);
             indeks += 4;
 
@@ -587,7 +587,7 @@ namespace DalvoVex
             // The stored duration is in minutes and is shown in hours: 90 gives "1.50".
             p.dWartosc = p.iWartosc/60.0;
             p.sWartosc = p.dWartosc.ToString("f2");
-            p.typWartosci = parametrOdczytowy.TypWartosci.Int;
+            p.typWartosci = parametrOdczytowy.TypWartosci.INT;
             p.jednostka = "h";
             rekord.Add(p);
             indeks += 4;

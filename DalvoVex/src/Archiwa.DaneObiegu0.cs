@@ -88,7 +88,7 @@ namespace DalvoVex
                 p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                 p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
                 p.jednostka = jednostkiMnozniki.energiaJedn;
-                p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 rekord.Add(p);
                 indeks += 4;
 
@@ -99,7 +99,7 @@ namespace DalvoVex
                 p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                 p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                 p.jednostka = jednostkiMnozniki.objetoscJedn;
-                p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
 
                 rekord.Add(p);
                 indeks += 4;
@@ -115,7 +115,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
                     p.jednostka = jednostkiMnozniki.energiaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 // indeks advances by 4 whether or not the flag is set, because these archive slots
                 // have a fixed size. When the flag is clear, the entry is added with only its
@@ -133,7 +133,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
 
@@ -150,7 +150,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
                     p.jednostka = jednostkiMnozniki.energiaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 // Keep this fixed step. Changing it to a conditional one would shift every later
                 // field.
@@ -166,7 +166,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
 
@@ -184,7 +184,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
                     p.jednostka = jednostkiMnozniki.energiaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
 
@@ -199,7 +199,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
                 rekord.Add(p);
@@ -221,7 +221,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 // The entry is added even when the field is absent, so rekord always has the same
@@ -236,7 +236,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -251,7 +251,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -264,7 +264,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -277,7 +277,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -294,7 +294,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -307,7 +307,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -320,7 +320,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -333,7 +333,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -346,7 +346,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -364,7 +364,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -393,7 +393,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -420,7 +420,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -446,7 +446,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -472,7 +472,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -501,7 +501,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -528,7 +528,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -553,7 +553,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -578,7 +578,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -604,7 +604,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);

@@ -26,7 +26,7 @@ namespace DalvoVex
                 p.iWartosc = (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                 p.sWartosc = maska.AnalizaMaskiKoduBledu(p.iWartosc);
                 p.opis = maska.KodyOpis;
-                p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                 rekord.Add(p);
                 indeks += 2;
 
@@ -74,7 +74,7 @@ namespace DalvoVex
                     p.sWartosc = maska.AnalizaMaskiKoduBledu(p.iWartosc); 
                     p.opis = KodyBledowOpis;
                     p.opis = maska.KodyOpis;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                 }
                 rekord.Add(p);
                 indeks += 2;
@@ -92,7 +92,7 @@ namespace DalvoVex
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = p.iWartosc.ToString();
                     p.jednostka = "h";
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -104,7 +104,7 @@ namespace DalvoVex
                 p.iWartosc = (ramkaOdp[indeks + 1] & 4) >> 2;
                 if (p.iWartosc > 0) p.sWartosc = "Przyrostowe";
                 else p.sWartosc = "Sumaryczne";
-                p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                 rekord.Add(p);
                 indeks += 2;
 
@@ -118,7 +118,7 @@ namespace DalvoVex
                 p.dWartosc=p.iWartosc*jednostkiMnozniki.energiaMn ;
                 p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie) + i.ToString().PadLeft(4, '0'); 
                 p.jednostka = jednostkiMnozniki.energiaJedn;
-                p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 rekord.Add(p);
                 indeks += 6;
 
@@ -128,7 +128,7 @@ namespace DalvoVex
                 p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                 p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                 p.jednostka = jednostkiMnozniki.objetoscJedn;
-                p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 rekord.Add(p);
                 indeks += 4;
 
@@ -142,7 +142,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie); ;
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 rekord.Add(p);
                 indeks += 4;
@@ -153,7 +153,7 @@ namespace DalvoVex
                 p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                 p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie); ;
                 p.jednostka = jednostkiMnozniki.objetoscMasowaJedn;
-                p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 rekord.Add(p);
                 indeks += 4;
 
@@ -165,7 +165,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie); ;
                     p.jednostka = jednostkiMnozniki.objetoscMasowaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 rekord.Add(p);
                 indeks += 4;
@@ -181,7 +181,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie) + i.ToString().PadLeft(4, '0');
                     p.jednostka = jednostkiMnozniki.energiaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 6;
                 rekord.Add(p);
@@ -194,7 +194,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
                 rekord.Add(p);
@@ -210,7 +210,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie) + i.ToString().PadLeft(4, '0');
                     p.jednostka = jednostkiMnozniki.energiaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 6;
                 rekord.Add(p);
@@ -223,7 +223,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
                 rekord.Add(p);
@@ -237,7 +237,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.energiaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie) + i.ToString().PadLeft(4, '0');
                     p.jednostka = jednostkiMnozniki.energiaJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 6;
                 rekord.Add(p);
@@ -250,7 +250,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.objetoscMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
                     p.jednostka = jednostkiMnozniki.objetoscJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                 }
                 indeks += 4;
                 rekord.Add(p);
@@ -268,7 +268,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn ;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -284,7 +284,7 @@ namespace DalvoVex
                     p.dWartosc =p.iWartosc* jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -297,7 +297,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempChwilowaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -310,7 +310,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempChwilowaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -323,7 +323,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempChwilowaMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -336,7 +336,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -349,7 +349,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -362,7 +362,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -375,7 +375,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -388,7 +388,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -405,7 +405,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -418,7 +418,7 @@ namespace DalvoVex
                     // czasOblicz also overwrites the dt field, so dt no longer holds the record
                     // time after this point.
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -431,7 +431,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -442,7 +442,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -455,7 +455,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -466,7 +466,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -479,7 +479,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -490,7 +490,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -503,7 +503,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -514,7 +514,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -527,7 +527,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.mocMn;
                     p.sWartosc =  p.dWartosc.ToString(jednostkiMnozniki.mocZaokraglenie);
                     p.jednostka = jednostkiMnozniki.mocJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -538,7 +538,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -551,7 +551,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.przeplywMn;
                     p.sWartosc =  p.dWartosc.ToString(jednostkiMnozniki.przeplywZaokraglenie);
                     p.jednostka = jednostkiMnozniki.przeplywJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -562,7 +562,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -575,7 +575,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -586,7 +586,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -599,7 +599,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie); 
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -610,7 +610,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -623,7 +623,7 @@ namespace DalvoVex
                     p.dWartosc = p.iWartosc * jednostkiMnozniki.tempMn;
                     p.sWartosc = p.dWartosc.ToString(jednostkiMnozniki.tempZaokraglenie);
                     p.jednostka = jednostkiMnozniki.tempJedn;
-                    p.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
                     indeks += 2;
                 }
                 rekord.Add(p);
@@ -634,7 +634,7 @@ namespace DalvoVex
                 {
                     p.iWartosc = (ramkaOdp[indeks + 3] << BAJTY24) + (ramkaOdp[indeks + 2] << BAJTY16) + (ramkaOdp[indeks + 1] << BAJTY8) + ramkaOdp[indeks];
                     p.sWartosc = czasOblicz(p.iWartosc);
-                    p.typWartosci = parametrOdczytowy.TypWartosci.String;
+                    p.typWartosci = parametrOdczytowy.TypWartosci.STRING;
                     indeks += 4;
                 }
                 rekord.Add(p);
@@ -749,7 +749,7 @@ namespace DalvoVex
                     param.sWartosc = param.dWartosc.ToString("f" + (3 - w));
                     param.jednostka = "m3";
                 }
-                param.typWartosci = parametrOdczytowy.TypWartosci.Double;
+                param.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
             }
      return 0;
         }

@@ -647,7 +647,7 @@ namespace DalvoVex
                 // bits of the fourth byte are separate flags read below.
                 p.iWartosc = ((ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks]) & 0x3FFFFFFF;
                 p.Wartosc = new MaskaMenuGlowne(p.iWartosc, NumerWersjiRozkazu);
-                p.typWartosci = parametrOdczytowy.TypWartosci.MASKA_MENU;
+                p.typWartosci = parametrOdczytowy.TypWartosci.MASKA_MENU_GL;
                 parametryOdczyt.Add(p);
 
                 p = new parametrOdczytowy();
