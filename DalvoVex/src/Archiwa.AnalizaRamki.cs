@@ -235,26 +235,26 @@ namespace DalvoVex {
             indeks = daneUzytkownikaStart + 18;
             try {
                 switch (typArchiwum) {
-                    case 9:
+                    case (byte)ArchiwaTyp.Minutowe:
                         maska.UstawMaske((ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks], ArchiwaTyp.Minutowe);
                         break;
-                    case 8:
+                    case (byte)ArchiwaTyp.Godzinne:
                         indeks += 4;
                         maska.UstawMaske((ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks], ArchiwaTyp.Godzinne);
                         break;
-                    case 7:
+                    case (byte)ArchiwaTyp.Dobowe:
                         indeks += 8;
                         maska.UstawMaske((ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks], ArchiwaTyp.Dobowe);
                         break;
-                    case 6:
+                    case (byte)ArchiwaTyp.Miesieczne:
                         indeks += 12;
                         maska.UstawMaske((ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks], ArchiwaTyp.Miesieczne);
                         break;
-                    case 5:
+                    case (byte)ArchiwaTyp.Roczne:
                         indeks += 16;
                         maska.UstawMaske((ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks], ArchiwaTyp.Roczne);
                         break;
-                    case 4:
+                    case (byte)ArchiwaTyp.Rozliczeniowe:
                         // The settlement archive is not read from the frame; it always gets the
                         // fixed mask 31.
                         maska.UstawMaske(31, ArchiwaTyp.Rozliczeniowe);

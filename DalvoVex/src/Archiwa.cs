@@ -240,7 +240,7 @@ namespace DalvoVex
         /// </summary>
         public int AnalizaRekorduArchiwumOkresowego(int nrRekordu, byte typArchiwum)
         {
-            if (typArchiwum < 4 || typArchiwum > 9)
+            if (typArchiwum < (byte)ArchiwaTyp.Rozliczeniowe || typArchiwum > (byte)ArchiwaTyp.Minutowe)
             {
                 ostatniBlad = "Niewłaściwy typ archiwum!";
                 return -1;
