@@ -304,12 +304,12 @@ namespace DalvoVex {
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
             rekord.Add(p);
             // Skips both the type/mounting/system byte and the following byte, which is used only
-            // through j - 1.
+            // through indeksDynamiki - 1.
             indeks += 2;
 
-            // j keeps the position of the dynamics byte. The multiplier step and the pulse
-            // constant unit flag (bit 2) both read it again after indeks has moved on.
-            int j = indeks;
+            // indeksDynamiki keeps the position of the dynamics byte. The multiplier step and the
+            // pulse constant unit flag (bit 2) both read it again after indeks has moved on.
+            int indeksDynamiki = indeks;
             p = new parametrOdczytowy();
             p.nazwa = "Dynamika przetwornika";
             // Bits 5 and 6 select the dynamics. Value 3 leaves sWartosc unset.
@@ -324,10 +324,10 @@ namespace DalvoVex {
             }
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
             rekord.Add(p);
-            // j - 1 is the byte after the meter type byte, which is skipped by indeks += 2 and
-            // read only here. Bits 3 and 4 of the dynamics byte at j are passed as the second
-            // argument.
-            jednostkiMnozniki.obliczJednostkiMnozniki(ramkaOdp[j - 1], (byte)((ramkaOdp[j] & 0x18) >> 3));
+            // indeksDynamiki - 1 is the byte after the meter type byte, which is skipped by indeks
+            // += 2 and read only here. Bits 3 and 4 of the dynamics byte at indeksDynamiki are
+            // passed as the second argument.
+            jednostkiMnozniki.obliczJednostkiMnozniki(ramkaOdp[indeksDynamiki - 1], (byte)((ramkaOdp[indeksDynamiki] & 0x18) >> 3));
             // Records 12 to 19 are scaled here, not where they were read, because the multipliers
             // come from bytes that follow them in the frame. Even indices use the energy
             // multiplier and odd ones the volume multiplier. The index positions rely on the exact
@@ -386,10 +386,11 @@ namespace DalvoVex {
             p = new parametrOdczytowy();
             p.nazwa = "Stała impulsu";
             // The raw value is read without moving indeks, which advances by 4 only after the
-            // record is added. Bit 2 of byte j selects the unit and the scale. Example: a raw
-            // value of 25 gives 2.5 dm3/imp with the bit at 0, or 0.25 imp/dm3 with the bit at 1.
+            // record is added. Bit 2 of byte indeksDynamiki selects the unit and the scale.
+            // Example: a raw value of 25 gives 2.5 dm3/imp with the bit at 0, or 0.25 imp/dm3 with
+            // the bit at 1.
             p.dWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
-            switch ((ramkaOdp[j] & 0x04) >> 2) {
+            switch ((ramkaOdp[indeksDynamiki] & 0x04) >> 2) {
                 case 0:
                     p.jednostka = "dm3/imp";
                     p.dWartosc = p.dWartosc / 10;

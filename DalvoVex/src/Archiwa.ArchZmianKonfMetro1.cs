@@ -229,10 +229,10 @@ namespace DalvoVex
             rekord.Add(p);
             indeks += 4;
 
-            // a remembers the list position of "En główna". Unit conversion of this entry and the
-            // ten counters after it must wait until the unit byte has been read further on. They
-            // are then processed in the same order as they were added.
-            int a = rekord.Count-1;
+            // indeksLicznika remembers the list position of "En główna". Unit conversion of this
+            // entry and the ten counters after it must wait until the unit byte has been read
+            // further on. They are then processed in the same order as they were added.
+            int indeksLicznika = rekord.Count-1;
 
             p = new parametrOdczytowy();
 
@@ -389,16 +389,16 @@ namespace DalvoVex
             rekord.Add(p);
 
             // This skips the type byte and the unit byte that follows it. The unit byte is read
-            // later through d-1.
+            // later through indeksDynamiki-1.
             indeks+=2;
 
-            int d = indeks;
+            int indeksDynamiki = indeks;
 
             p = new parametrOdczytowy();
 
             p.nazwa = "Dynamika przetwornika";
-            // Dynamics uses bits 5-6 of byte d. The index then moves on while d still points at
-            // this byte.
+            // Dynamics uses bits 5-6 of byte indeksDynamiki. The index then moves on while
+            // indeksDynamiki still points at this byte.
             p.iWartosc = (ramkaOdp[indeks++] & 0x60)>>5;
 
             switch (p.iWartosc)
@@ -411,108 +411,109 @@ namespace DalvoVex
             p.typWartosci = parametrOdczytowy.TypWartosci.INT | parametrOdczytowy.TypWartosci.STRING;
             rekord.Add(p);
 
-            // d points just past the converter type byte. d-1 is therefore the byte between the
-            // type byte and the dynamics byte, and it is passed as the unit selector. Bits 3-4 of
-            // byte d are passed as the second argument. d is also kept for the pulse constant
-            // unit, which is read from bit 2 of the same byte.
-            jednostkiMnozniki.obliczJednostkiMnozniki(ramkaOdp[d-1],(Byte)((ramkaOdp[d] & 0x18) >> 3));
+            // indeksDynamiki points just past the converter type byte. indeksDynamiki-1 is
+            // therefore the byte between the type byte and the dynamics byte, and it is passed as
+            // the unit selector. Bits 3-4 of byte indeksDynamiki are passed as the second argument.
+            // indeksDynamiki is also kept for the pulse constant unit, which is read from bit 2 of
+            // the same byte.
+            jednostkiMnozniki.obliczJednostkiMnozniki(ramkaOdp[indeksDynamiki-1],(Byte)((ramkaOdp[indeksDynamiki] & 0x18) >> 3));
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.energiaMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.energiaJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.energiaMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.energiaJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.energiaMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.energiaJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.energiaMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.energiaJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.energiaMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.energiaJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.energiaMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.energiaJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.energiaMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.energiaJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.energiaMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.energiaJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-            rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-            rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
-            rekord[a++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+            rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+            rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+            rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscJedn;
+            rekord[indeksLicznika++].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
 
-            // The branch on the change type reads rekord[7] and fills rekord[a], which the index
-            // layout fixes at positions 7 and 24. rekord[7] is "Rodzaj zmiany", and a ends at 24,
-            // the unnamed counter added just before the converter type. Any field inserted or
-            // removed above either position shifts both indices and silently relabels the wrong
-            // entries.
+            // The branch on the change type reads rekord[7] and fills rekord[indeksLicznika], which
+            // the index layout fixes at positions 7 and 24. rekord[7] is "Rodzaj zmiany", and
+            // indeksLicznika ends at 24, the unnamed counter added just before the converter type.
+            // Any field inserted or removed above either position shifts both indices and silently
+            // relabels the wrong entries.
             if (rekord[7].iWartosc > 3 && (rekord[7].iWartosc == 5 || rekord[7].iWartosc == 7 || rekord[7].iWartosc == 9 || rekord[7].iWartosc == 11))
             {
-                rekord[a].nazwa = "Energia";
-                rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.energiaMn;
-                rekord[a].jednostka = jednostkiMnozniki.energiaJedn;
-                rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
-                rekord[a].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+                rekord[indeksLicznika].nazwa = "Energia";
+                rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.energiaMn;
+                rekord[indeksLicznika].jednostka = jednostkiMnozniki.energiaJedn;
+                rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.energiaZaokraglenie);
+                rekord[indeksLicznika].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
             }
             else if (rekord[7].iWartosc > 3 && rekord[7].iWartosc < 13)
             {
-                rekord[a].nazwa = "Objętość";
-                rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-                rekord[a].jednostka = jednostkiMnozniki.objetoscJedn;
-                rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-                rekord[a].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+                rekord[indeksLicznika].nazwa = "Objętość";
+                rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+                rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscJedn;
+                rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+                rekord[indeksLicznika].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
             }
             else if (rekord[7].iWartosc > 12 && rekord[7].iWartosc < 21)
             {
-                rekord[a].nazwa = "Zerowanie licznika";
-                rekord[a].sWartosc = rekord[a].iWartosc.ToString();
-                rekord[a].typWartosci |= parametrOdczytowy.TypWartosci.STRING;
+                rekord[indeksLicznika].nazwa = "Zerowanie licznika";
+                rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].iWartosc.ToString();
+                rekord[indeksLicznika].typWartosci |= parametrOdczytowy.TypWartosci.STRING;
             }
             else if (rekord[7].iWartosc == 21)
             {
                 // rekord[6] is the converter number, stored zero-based, so adding 1 gives the
                 // label printed for it.
-                rekord[a].nazwa = "Objętość masowa przetwornika " + (rekord[6].iWartosc + 1);
-                rekord[a].dWartosc = rekord[a].iWartosc * jednostkiMnozniki.objetoscMn;
-                rekord[a].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
-                rekord[a].sWartosc = rekord[a].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
-                rekord[a].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
+                rekord[indeksLicznika].nazwa = "Objętość masowa przetwornika " + (rekord[6].iWartosc + 1);
+                rekord[indeksLicznika].dWartosc = rekord[indeksLicznika].iWartosc * jednostkiMnozniki.objetoscMn;
+                rekord[indeksLicznika].jednostka = jednostkiMnozniki.objetoscMasowaJedn;
+                rekord[indeksLicznika].sWartosc = rekord[indeksLicznika].dWartosc.ToString(jednostkiMnozniki.objetoscZaokraglenie);
+                rekord[indeksLicznika].typWartosci |= parametrOdczytowy.TypWartosci.DOUBLE | parametrOdczytowy.TypWartosci.STRING;
             }
             else if (rekord[7].iWartosc == 22)
             {
-                rekord[a].nazwa = "Kasowanie archiwum";
-                switch (rekord[a].iWartosc)
+                rekord[indeksLicznika].nazwa = "Kasowanie archiwum";
+                switch (rekord[indeksLicznika].iWartosc)
                 {
                     case 1: rekord[7].sWartosc += "awarii"; break;
                     case 2: rekord[7].sWartosc += "zdarzeń"; break;
@@ -521,17 +522,17 @@ namespace DalvoVex
             }
             else if (rekord[7].iWartosc < 5)
             {
-                rekord[a].sWartosc = " ";
-                rekord[a].typWartosci |= parametrOdczytowy.TypWartosci.STRING;
+                rekord[indeksLicznika].sWartosc = " ";
+                rekord[indeksLicznika].typWartosci |= parametrOdczytowy.TypWartosci.STRING;
             }
 
             p = new parametrOdczytowy();
 
             p.nazwa = "Stała impulsu";
-            // The raw value is scaled by the unit chosen in bit 2 of byte d. A value of 125 gives
-            // 12.5 dm3/imp when the bit is 0, or 1.25 imp/dm3 when the bit is 1.
+            // The raw value is scaled by the unit chosen in bit 2 of byte indeksDynamiki. A value
+            // of 125 gives 12.5 dm3/imp when the bit is 0, or 1.25 imp/dm3 when the bit is 1.
             p.dWartosc = (ramkaOdp[indeks + 3] << 24) + (ramkaOdp[indeks + 2] << 16) + (ramkaOdp[indeks + 1] << 8) + ramkaOdp[indeks];
-            switch ((ramkaOdp[d] & 0x04)>>2)
+            switch ((ramkaOdp[indeksDynamiki] & 0x04)>>2)
             {
                 case 0: p.jednostka = "dm3/imp"; p.dWartosc /= 10; p.sWartosc = p.dWartosc.ToString("f1"); break;
                 case 1: p.jednostka = "imp/dm3"; p.dWartosc /= 100; p.sWartosc = p.dWartosc.ToString("f2"); break;

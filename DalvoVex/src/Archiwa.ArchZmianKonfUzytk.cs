@@ -253,18 +253,18 @@ namespace DalvoVex {
                     break;
                 case 12:
                 case 13:
-                    // tmp is the entry count before aModulDodatkowy runs. rekord[tmp - 1] is
-                    // therefore the change kind (12 or 13), and rekord[tmp] is the first entry
-                    // that aModulDodatkowy adds. The module type tests below rely on that helper
-                    // adding at least one entry first.
-                    int tmp = rekord.Count;
-                    if (rekord[tmp - 1].iWartosc == 12)
+                    // indeksTypuModulu is the entry count before aModulDodatkowy runs, so
+                    // rekord[indeksTypuModulu - 1] is the change kind (12 or 13), and
+                    // rekord[indeksTypuModulu] is the first entry that aModulDodatkowy adds. The
+                    // module type tests below rely on that helper adding at least one entry first.
+                    int indeksTypuModulu = rekord.Count;
+                    if (rekord[indeksTypuModulu - 1].iWartosc == 12)
                         aModulDodatkowy("1", ramkaOdp);
                     else
                         aModulDodatkowy("2", ramkaOdp);
                     // Analog outputs exist only for module type 7. For other types, their ten
                     // bytes are skipped so the next fields stay aligned.
-                    if (rekord[tmp].iWartosc == 7) {
+                    if (rekord[indeksTypuModulu].iWartosc == 7) {
                         aKonfWyjsciaAnal("1.", ramkaOdp);
                         aKonfWyjsciaAnal("2.", ramkaOdp);
                     }
@@ -272,7 +272,7 @@ namespace DalvoVex {
                         indeks += 10;
                     // Types 5 and 8 carry pulse output settings. For other types, their two bytes
                     // are skipped.
-                    if (rekord[tmp].iWartosc == 5 || rekord[tmp].iWartosc == 8) {
+                    if (rekord[indeksTypuModulu].iWartosc == 5 || rekord[indeksTypuModulu].iWartosc == 8) {
                         aKonfWyjsciaImp("1.", ramkaOdp);
                         aKonfWyjsciaImp("2.", ramkaOdp);
                     }
@@ -280,7 +280,7 @@ namespace DalvoVex {
                         indeks += 2;
                     // Types 6 and 8 carry the two extra input assignments, one byte each. Values 0
                     // to 3 select inputs 1 to 4, and 255 means inactive.
-                    if (rekord[tmp].iWartosc == 6 || rekord[tmp].iWartosc == 8) {
+                    if (rekord[indeksTypuModulu].iWartosc == 6 || rekord[indeksTypuModulu].iWartosc == 8) {
                         p = new parametrOdczytowy();
                         p.nazwa = "Nr wejścia dodatkowego dla wejścia 1 modułu";
                         p.iWartosc = ramkaOdp[indeks++];
@@ -606,27 +606,27 @@ namespace DalvoVex {
                     break;
                 case 12:
                 case 13:
-                    // rekord[tmp - 1] is the change kind and rekord[tmp] is the module type added
-                    // by aModulDodatkowy. Unused analog (10 bytes) and pulse (2 bytes) blocks are
-                    // skipped to keep alignment.
-                    int tmp = rekord.Count;
-                    if (rekord[tmp - 1].iWartosc == 12)
+                    // rekord[indeksTypuModulu - 1] is the change kind and rekord[indeksTypuModulu]
+                    // is the module type added by aModulDodatkowy. Unused analog (10 bytes) and
+                    // pulse (2 bytes) blocks are skipped to keep alignment.
+                    int indeksTypuModulu = rekord.Count;
+                    if (rekord[indeksTypuModulu - 1].iWartosc == 12)
                         aModulDodatkowy("1", ramkaOdp);
                     else
                         aModulDodatkowy("2", ramkaOdp);
-                    if (rekord[tmp].iWartosc == 7) {
+                    if (rekord[indeksTypuModulu].iWartosc == 7) {
                         aKonfWyjsciaAnal("1.", ramkaOdp);
                         aKonfWyjsciaAnal("2.", ramkaOdp);
                     }
                     else
                         indeks += 10;
-                    if (rekord[tmp].iWartosc == 5 || rekord[tmp].iWartosc == 8) {
+                    if (rekord[indeksTypuModulu].iWartosc == 5 || rekord[indeksTypuModulu].iWartosc == 8) {
                         aKonfWyjsciaImp("1.", ramkaOdp);
                         aKonfWyjsciaImp("2.", ramkaOdp);
                     }
                     else
                         indeks += 2;
-                    if (rekord[tmp].iWartosc == 6 || rekord[tmp].iWartosc == 8) {
+                    if (rekord[indeksTypuModulu].iWartosc == 6 || rekord[indeksTypuModulu].iWartosc == 8) {
                         p = new parametrOdczytowy();
                         p.nazwa = "Nr wejścia dodatkowego dla wejścia 1 modułu";
                         p.iWartosc = ramkaOdp[indeks++];
