@@ -69,12 +69,12 @@ namespace DalvoVex
                 {
 
                     //sprawdzenie zakresu pomiarowego kanału 1
-                    d = double.Parse(parametry[8].sDana);
-                    f = double.Parse(parametry[9].sDana);
+                    wartosc = double.Parse(parametry[8].sDana);
+                    koniecZakresu = double.Parse(parametry[9].sDana);
 
                     // A start equal to or above the end is rejected only when the channel's kind
                     // is non-zero.
-                    if (d >= f && parametry[6].dane[0] > 0)
+                    if (wartosc >= koniecZakresu && parametry[6].dane[0] > 0)
                     {
                         ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.BladPoczatekZakresuMniejszyNizKoniecZakresu + " 1.");
                         log.dodajLinie(ostatniBlad);
@@ -84,7 +84,7 @@ namespace DalvoVex
 
                     if (parametry[6].dane[0] == 3 || parametry[6].dane[0] == 4)
                     {
-                        if (d < 1 || f < 1 || d > 180 || f > 180)
+                        if (wartosc < 1 || koniecZakresu < 1 || wartosc > 180 || koniecZakresu > 180)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresTempWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -95,7 +95,7 @@ namespace DalvoVex
 
                     if (parametry[6].dane[0] == 5)
                     {
-                        if (d < 1 || f < 1 || d > 175 || f > 175)
+                        if (wartosc < 1 || koniecZakresu < 1 || wartosc > 175 || koniecZakresu > 175)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresRoznicyTempWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -106,7 +106,7 @@ namespace DalvoVex
 
                     if (parametry[6].dane[0] == 1)
                     {
-                        if (d < 0 || f < 0 || d > 6553.5 || f > 6553.5)
+                        if (wartosc < 0 || koniecZakresu < 0 || wartosc > 6553.5 || koniecZakresu > 6553.5)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresMocyWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -118,7 +118,7 @@ namespace DalvoVex
                     if (parametry[6].dane[0] == 2)
                     {
                         // For flow only the end of the range has an upper limit.
-                        if (d < 0 || f < 0 || f > 7500)
+                        if (wartosc < 0 || koniecZakresu < 0 || koniecZakresu > 7500)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresPrzeplywuWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -129,10 +129,10 @@ namespace DalvoVex
 
 
                     //sprawdzenie zakresu pomiarowego kanału 2
-                    d = double.Parse(parametry[12].sDana);
-                    f = double.Parse(parametry[13].sDana);
+                    wartosc = double.Parse(parametry[12].sDana);
+                    koniecZakresu = double.Parse(parametry[13].sDana);
 
-                    if (d >= f && parametry[10].dane[0] > 0)
+                    if (wartosc >= koniecZakresu && parametry[10].dane[0] > 0)
                     {
                         ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.BladPoczatekZakresuMniejszyNizKoniecZakresu + " 2.");
                         log.dodajLinie(ostatniBlad);
@@ -142,7 +142,7 @@ namespace DalvoVex
 
                     if (parametry[10].dane[0] == 3 || parametry[10].dane[0] == 4)
                     {
-                        if (d < 1 || f < 1 || d > 180 || f > 180)
+                        if (wartosc < 1 || koniecZakresu < 1 || wartosc > 180 || koniecZakresu > 180)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresTempWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -153,7 +153,7 @@ namespace DalvoVex
 
                     if (parametry[10].dane[0] == 5)
                     {
-                        if (d < 1 || f < 1 || d > 175 || f > 175)
+                        if (wartosc < 1 || koniecZakresu < 1 || wartosc > 175 || koniecZakresu > 175)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresRoznicyTempWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -164,7 +164,7 @@ namespace DalvoVex
 
                     if (parametry[10].dane[0] == 1)
                     {
-                        if (d < 0 || f < 0 || d > 6553.5 || f > 6553.5)
+                        if (wartosc < 0 || koniecZakresu < 0 || wartosc > 6553.5 || koniecZakresu > 6553.5)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresMocyWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -175,7 +175,7 @@ namespace DalvoVex
 
                     if (parametry[10].dane[0] == 2)
                     {
-                        if (d < 0 || f < 0 || f > 7500)
+                        if (wartosc < 0 || koniecZakresu < 0 || koniecZakresu > 7500)
                         {
                             ostatniBlad = jezyk.Blad(jezyk.zapisModulow, jezyk.ZakresPrzeplywuWyjsciaAnalogowego);
                             log.dodajLinie(ostatniBlad);
@@ -593,22 +593,22 @@ namespace DalvoVex
                 {
                     // The hex text is left-padded to eight digits, so "1F" becomes "0000001F" and
                     // yields 0x00, 0x00, 0x00, 0x1F.
-                    s = parametry[indeks].sDana.PadLeft(8, '0');
-                    ramkaPyt[0] = byte.Parse(s.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
-                    ramkaPyt[1] = byte.Parse(s.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-                    ramkaPyt[2] = byte.Parse(s.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
-                    ramkaPyt[3] = byte.Parse(s.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+                    tekstHex = parametry[indeks].sDana.PadLeft(8, '0');
+                    ramkaPyt[0] = byte.Parse(tekstHex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+                    ramkaPyt[1] = byte.Parse(tekstHex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+                    ramkaPyt[2] = byte.Parse(tekstHex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
+                    ramkaPyt[3] = byte.Parse(tekstHex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
                     parametryZapis.Add(new parametrZapisowy(ramkaPyt, 4));
                 }
                 indeks++;
 
                 if (parametry[i++].dane[0] > 0)
                 {
-                    s = parametry[indeks].sDana.PadLeft(8, '0');
-                    ramkaPyt[0] = byte.Parse(s.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
-                    ramkaPyt[1] = byte.Parse(s.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-                    ramkaPyt[2] = byte.Parse(s.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
-                    ramkaPyt[3] = byte.Parse(s.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+                    tekstHex = parametry[indeks].sDana.PadLeft(8, '0');
+                    ramkaPyt[0] = byte.Parse(tekstHex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+                    ramkaPyt[1] = byte.Parse(tekstHex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+                    ramkaPyt[2] = byte.Parse(tekstHex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
+                    ramkaPyt[3] = byte.Parse(tekstHex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
                     parametryZapis.Add(new parametrZapisowy(ramkaPyt, 4));
                 }
                 indeks++;

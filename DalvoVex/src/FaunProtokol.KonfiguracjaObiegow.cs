@@ -153,7 +153,7 @@ namespace DalvoVex
 
 				// The pulse constant is checked here only at security level 2 and when checking is
 				// on; otherwise only the 32-bit limit below applies.
-				d = double.Parse(parametry[11].sDana);
+				wartosc = double.Parse(parametry[11].sDana);
 
                 if (HaspPoziomBezpieczenstwa == 2 & sprawdzanieParametrow)
                 {
@@ -168,28 +168,28 @@ namespace DalvoVex
                         switch (parametry[8].dane[0])
                         {
                             case 0:
-                                if (d < 1 || d >= 10)
+                                if (wartosc < 1 || wartosc >= 10)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(1 - 9,9) dm3/imp");
                                 }
                                 break;
                             case 1:
-                                if (d < 10 || d >= 100)
+                                if (wartosc < 10 || wartosc >= 100)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(10 - 99,9) dm3/imp");
                                 }
                                 break;
                             case 2:
-                                if (d < 100 || d >= 1000)
+                                if (wartosc < 100 || wartosc >= 1000)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(100 - 999,9) dm3/imp");
                                 }
                                 break;
                             case 3:
-                                if (d < 1000 || d > 10000)
+                                if (wartosc < 1000 || wartosc > 10000)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(1 000 - 10 000) dm3/imp");
@@ -202,28 +202,28 @@ namespace DalvoVex
                         switch (parametry[8].dane[0])
                         {
                             case 0:
-                                if (d < 0.1 || d > 300)
+                                if (wartosc < 0.1 || wartosc > 300)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(0.1 - 300) imp/dm3");
                                 }
                                 break;
                             case 1:
-                                if (d < 0.01 || d > 25)
+                                if (wartosc < 0.01 || wartosc > 25)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(0.01 - 25) imp/dm3");
                                 }
                                 break;
                             case 2:
-                                if (d < 0.01 || d > 2.5)
+                                if (wartosc < 0.01 || wartosc > 2.5)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(0.01 - 2.5) imp/dm3");
                                 }
                                 break;
                             case 3:
-                                if (d < 0.01 || d > 0.25)
+                                if (wartosc < 0.01 || wartosc > 0.25)
                                 {
                                     bladZakresu = true;
                                     sb.Append("(0.01 - 0.25) imp/dm3");
@@ -243,20 +243,20 @@ namespace DalvoVex
                 // Scaling matches the unit: dm3/imp is sent in tenths (9.9 becomes 99) and imp/dm3
                 // in hundredths (0.25 becomes 25). Any other mode value is sent unscaled.
                 if (parametry[7].dane[0] == 0x00)
-                    d = d * 10;
+                    wartosc = wartosc * 10;
                 else if (parametry[7].dane[0] == 0x01)
-                    d = d * 100;
+                    wartosc = wartosc * 100;
 
 				// This checks the unsigned 32-bit limit. The cast below goes through UInt32, so
 				// values above 2147483647 keep their bits in Int32.
-				if (d > 4294967295)
+				if (wartosc > 4294967295)
 				{
 					ostatniBlad += jezyk.zakresStalaImpulsu;
 					log.zapisz(jezyk.zakresStalaImpulsu);
 					return -4;
 				}
 				
-				i = (Int32)(UInt32)d;
+				i = (Int32)(UInt32)wartosc;
 
 				// The four bytes are written most significant first; the meter is given the frame
 				// in big-endian order.
@@ -371,11 +371,11 @@ namespace DalvoVex
 				// The frozen-archive field is a hex string padded on the left to 8 characters,
 				// e.g. "1A2B" becomes "00001A2B" and then bytes 00 00 1A 2B. A string longer than
 				// 8 characters has its extra characters ignored.
-				s = parametry[6].sDana.PadLeft(8, '0');	// dopelnienie lancucha zerami do 8 znakow
-				ramkaPyt[0] = Byte.Parse(s.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
-				ramkaPyt[1] = Byte.Parse(s.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-				ramkaPyt[2] = Byte.Parse(s.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
-				ramkaPyt[3] = Byte.Parse(s.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+				tekstHex = parametry[6].sDana.PadLeft(8, '0');	// dopelnienie lancucha zerami do 8 znakow
+				ramkaPyt[0] = Byte.Parse(tekstHex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+				ramkaPyt[1] = Byte.Parse(tekstHex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+				ramkaPyt[2] = Byte.Parse(tekstHex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
+				ramkaPyt[3] = Byte.Parse(tekstHex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
 				parametryZapis.Add(new parametrZapisowy(ramkaPyt, 4));
 				
 				if (zapisDanych(18, parametryZapis, zamknacCOM) < 0)
@@ -625,29 +625,29 @@ namespace DalvoVex
 				parametryZapis.Add(new parametrZapisowy(bajt));
 
 				// prog przeplywu
-				d = double.Parse(parametry[7].sDana);
+				wartosc = double.Parse(parametry[7].sDana);
 				// The cooling threshold must be 1 to 30 and is sent in thousandths, e.g. 2.5
 				// becomes 2500.
-				if (d < 1 || d > 30)
+				if (wartosc < 1 || wartosc > 30)
 				{
 					ostatniBlad = jezyk.zapisKonfiguracjiUzytkownika + ":\n" + jezyk.zakresProgPomiaruChlodu;
 					log.zapisz(ostatniBlad);
 					return -6;
 				}
 				
-				i = (Int32)(d * 1000);
+				i = (Int32)(wartosc * 1000);
 				ramkaPyt[0] = (Byte)((i & 0xff000000) >> 24);
 				ramkaPyt[1] = (Byte)((i & 0x00ff0000) >> 16);
 				ramkaPyt[2] = (Byte)((i & 0x0000ff00) >> 8);
 				ramkaPyt[3] = (Byte)(i & 0xff);
 				parametryZapis.Add(new parametrZapisowy(ramkaPyt, 4)); 
 
-				d = double.Parse(parametry[8].sDana);
+				wartosc = double.Parse(parametry[8].sDana);
 				// odczyt wartosci progu taryfy z liczbt logicznej
 				switch (parametry[4].dane[0])
 				{
 					case 1:		// przeplyw
-						if(d < 0 || d > 65535)
+						if(wartosc < 0 || wartosc > 65535)
 						{
 							ostatniBlad = jezyk.Blad(jezyk.zapisKonfiguracjiUzytkownika, jezyk.zakresProgTaryfy);
 							log.zapisz(ostatniBlad);
@@ -657,18 +657,18 @@ namespace DalvoVex
 						{
 							case 0:		// dm3/h
 							case 3:
-								i = (Int32)(d * 10);
+								i = (Int32)(wartosc * 10);
 								break;
 							case 1:		// dm3/min
-								i = (Int32)d;
+								i = (Int32)wartosc;
 								break;
 							case 2:		// l/s
-								i = (Int32)(d * 100);
+								i = (Int32)(wartosc * 100);
 								break;
 						}
 						break;
 					case 2:		// energia
-						if (d < 0 || d > 65535)
+						if (wartosc < 0 || wartosc > 65535)
 						{
 							ostatniBlad = jezyk.Blad(jezyk.zapisKonfiguracjiUzytkownika, jezyk.zakresProgTaryfy);
 							log.zapisz(ostatniBlad);
@@ -678,33 +678,33 @@ namespace DalvoVex
 						switch(parametryOdczyt[parametryOdczyt.Count-1].iWartosc)		// jednostka energii cieplnej
 						{
 							case 0:		// kWh
-								i = (Int32)(d * 1000);
+								i = (Int32)(wartosc * 1000);
 								break;
 							case 1:		// GJ
-								i = (Int32)(d * 100);
+								i = (Int32)(wartosc * 100);
 								break;
 							case 2:		// Mcal
-								i = (Int32)(d * 10);
+								i = (Int32)(wartosc * 10);
 								break;
 							case 3:		// MWh
-								i = (Int32)d;
+								i = (Int32)wartosc;
 								break;
 						}
 						break;
 					case 3:		// temp. deprac. wysoka
 					case 4:		// temp. niska
 					case 5:		// temp. zasilania
-						if (d < 1 || d > 180)
+						if (wartosc < 1 || wartosc > 180)
 						{
 							ostatniBlad = jezyk.Blad(jezyk.zapisKonfiguracjiUzytkownika, jezyk.zakresProgTaryfyTemp);
 							log.zapisz(ostatniBlad);
 							return -6;
 						}
 
-						i = (Int32)(d * 10);
+						i = (Int32)(wartosc * 10);
 						break;
 					case 0:		// wyzwalacz taryfy wylaczony
-						i = (Int32)(d);
+						i = (Int32)(wartosc);
 						break;
 				}
 
@@ -716,12 +716,12 @@ namespace DalvoVex
 				
 				// The second threshold follows the same rules as the first, but uses the trigger
 				// type in parameter 5.
-				d = double.Parse(parametry[9].sDana);
+				wartosc = double.Parse(parametry[9].sDana);
 				// odczyt wartosci progu taryfy z liczbt logicznej
 				switch (parametry[5].dane[0])
 				{
 					case 1:		// przeplyw
-						if (d < 0 || d > 65535)
+						if (wartosc < 0 || wartosc > 65535)
 						{
 							ostatniBlad = jezyk.Blad(jezyk.zapisKonfiguracjiUzytkownika, jezyk.zakresProgTaryfy);
 							log.zapisz(ostatniBlad);
@@ -732,18 +732,18 @@ namespace DalvoVex
 						{
 							case 0:		// dm3/h
 							case 3:
-								i = (Int32)(d * 10);
+								i = (Int32)(wartosc * 10);
 								break;
 							case 1:		// dm3/min
-								i = (Int32)d;
+								i = (Int32)wartosc;
 								break;
 							case 2:		// l/s
-								i = (Int32)(d * 100);
+								i = (Int32)(wartosc * 100);
 								break;
 						}
 						break;
 					case 2:		// energia
-						if (d < 0 || d > 65535)
+						if (wartosc < 0 || wartosc > 65535)
 						{
 							ostatniBlad = jezyk.Blad(jezyk.zapisKonfiguracjiUzytkownika, jezyk.zakresProgTaryfy);
 							log.zapisz(ostatniBlad);
@@ -753,33 +753,33 @@ namespace DalvoVex
 						switch (parametryOdczyt[parametryOdczyt.Count-1].iWartosc)		// jednostka energii cieplnej
 						{
 							case 0:		// kWh
-								i = (Int32)(d * 1000);
+								i = (Int32)(wartosc * 1000);
 								break;
 							case 1:		// GJ
-								i = (Int32)(d * 100);
+								i = (Int32)(wartosc * 100);
 								break;
 							case 2:		// Mcal
-								i = (Int32)(d * 10);
+								i = (Int32)(wartosc * 10);
 								break;
 							case 3:		// MWh
-								i = (Int32)d;
+								i = (Int32)wartosc;
 								break;
 						}
 						break;
 					case 3:		// temp. deprac. wysoka
 					case 4:		// temp. niska
 					case 5:		// temp. zasilania
-						if (d < 1 || d > 180)
+						if (wartosc < 1 || wartosc > 180)
 						{
 							ostatniBlad = jezyk.Blad(jezyk.zapisKonfiguracjiUzytkownika, jezyk.zakresProgTaryfyTemp);
 							log.zapisz(ostatniBlad);
 							return -6;
 						}
 
-						i = (Int32)(d * 10);
+						i = (Int32)(wartosc * 10);
 						break;
 					case 0:		// wyzwalacz taryfy wylaczony
-						i = (Int32)(d);
+						i = (Int32)(wartosc);
 						break;
 				}
 

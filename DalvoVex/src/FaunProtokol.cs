@@ -34,18 +34,17 @@ namespace DalvoVex
         private int k,
             j,
             i,
-            l,
             indeks,
             dlugoscPyt,
             dlugoscOdp,
             daneUzytkownikaStart,
             daneDlugosc;
 
-        private double d;
+        private double wartosc;
 
-        private double f;
+        private double koniecZakresu;
 
-        private string s;
+        private string tekstHex;
 
         private string ostatniBlad;
 
