@@ -6,7 +6,7 @@ namespace DalvoVex
 	/// Holds one on/off flag per reading a heat meter reports, and converts them to and from a
 	/// 64-bit mask. Each method also recomputes the reply frame size in wielkosc, so the flags,
 	/// maska and wielkosc must be kept in step. Size terms depend on the command version, on
-	/// whether jednostkaEn is exactly "cal", and on the extended mode b.
+	/// whether jednostkaEn is exactly "cal", and on the extended mode (trybRozszerzony).
 	/// </summary>
 	public class Mbus
 	{
@@ -186,11 +186,11 @@ namespace DalvoVex
 				// The extended layout applies only when modules are commanded, the version is at
 				// least 4, and SamsonZgodny is set. SamsonZgodny itself comes from bit 63 in
 				// UstawMaske.
-				bool b = PolecenieModuly && wersjaRozkazu >= wersjaSamson && SamsonZgodny;
+				bool trybRozszerzony = PolecenieModuly && wersjaRozkazu >= wersjaSamson && SamsonZgodny;
 				if (EnRejDod)
 				{
 					maska += 0x40;
-					if (!b)
+					if (!trybRozszerzony)
 					{
 						if (jednostkaEn == "cal")
 							wielkosc += 15;
@@ -224,7 +224,7 @@ namespace DalvoVex
 				if (ObjRejDod)
 				{
 					maska += 0x200;
-					if (!b)
+					if (!trybRozszerzony)
 						wielkosc += 7;
 					else
 						wielkosc += 9;
@@ -241,25 +241,25 @@ namespace DalvoVex
 				}
 				// The size of Wdx and WdxData in extended mode depends on whether any tariff-1 or
 				// tariff-2 reading is enabled.
-				bool Wb1 = (EnTar1 || ObjTar1) || EnTar1Data;
-				bool Wb2 = (EnTar2 || ObjTar2) || EnTar2Data;
+				bool taryfa1Aktywna = (EnTar1 || ObjTar1) || EnTar1Data;
+				bool taryfa2Aktywna = (EnTar2 || ObjTar2) || EnTar2Data;
 				if (Wdx)
 				{
 					maska += 0x1000;
-					if (!b)
+					if (!trybRozszerzony)
 						wielkosc += 34;
 					else
 					{
 						// In extended mode the size ranges from 15+7+7=29 to 15+8+9=32 bytes,
 						// against a fixed 34 otherwise.
 						wielkosc += 15;//4(Tf)+3(Dx)+2(Rx)+1(PS)+2(FZ)+3(OPL)
-						if (Wb1)
+						if (taryfa1Aktywna)
 							wielkosc += 8;
-						else//b and !Wb1
+						else//trybRozszerzony and !taryfa1Aktywna
 							wielkosc += 7;
-						if (Wb2)
+						if (taryfa2Aktywna)
 							wielkosc += 9;
-						else//b and !Wb2
+						else//trybRozszerzony and !taryfa2Aktywna
 							wielkosc += 7;
 					}
 				}
@@ -342,7 +342,7 @@ namespace DalvoVex
 				if (EnDoData)
 				{
 					maska += 0x4000000;
-					if (!b)
+					if (!trybRozszerzony)
 					{
 						if (jednostkaEn == "cal")
 							wielkosc += 15;
@@ -381,18 +381,18 @@ namespace DalvoVex
 				if (WdxData)
 				{
 					maska += 0x40000000;
-					if (!b)
+					if (!trybRozszerzony)
 						wielkosc += 34;
 					else
 					{
 						wielkosc += 15;//4(Tf)+3(Dx)+2(Rx)+1(PS)+2(FZ)+3(OPL)
-						if (Wb1)
+						if (taryfa1Aktywna)
 							wielkosc += 8;
-						else//b and !Wb1
+						else//trybRozszerzony and !taryfa1Aktywna
 							wielkosc += 7;
-						if (Wb2)
+						if (taryfa2Aktywna)
 							wielkosc += 9;
-						else//b and !Wb2
+						else//trybRozszerzony and !taryfa2Aktywna
 							wielkosc += 7;
 					}
 				}
@@ -436,9 +436,9 @@ namespace DalvoVex
 					maska += 0x8000000000;
 					wielkosc += 8;
 				}
-				// Bit 63 is written back only while b holds. With modules not commanded or version
-				// below 4 it is dropped, even if it was set in the mask passed to UstawMaske.
-				if (b)
+				// Bit 63 is written back only while trybRozszerzony holds. With modules not commanded
+				// or version below 4 it is dropped, even if it was set in the mask passed to UstawMaske.
+				if (trybRozszerzony)
 					maska += 0x8000000000000000;
 
 				// This 5-byte term is shared by the dated readings and is counted once if any of
@@ -706,16 +706,17 @@ namespace DalvoVex
 				}
 				else
 					CzasPracyBlad = false;
-                // SamsonZgodny must be decided before b and before any size term that reads b.
+                // SamsonZgodny must be decided before trybRozszerzony and before any size term that
+                // reads trybRozszerzony.
                 if (PolecenieModuly && wersjaRozkazu >= wersjaSamson && (maska & 0x8000000000000000) != 0)
 					SamsonZgodny = true;
 				else
 					SamsonZgodny = false;
-				bool b = PolecenieModuly && wersjaRozkazu >= wersjaSamson && SamsonZgodny;
+				bool trybRozszerzony = PolecenieModuly && wersjaRozkazu >= wersjaSamson && SamsonZgodny;
                 if ((m & 0x40) != 0)
 				{
 					EnRejDod = true;
-					if (b)
+					if (trybRozszerzony)
 					{
 						if (jednostkaEn == "cal")
 							wielkosc += 17;
@@ -755,7 +756,7 @@ namespace DalvoVex
 				if ((m & 0x200) != 0)
 				{
 					ObjRejDod = true;
-					if (b)
+					if (trybRozszerzony)
 						wielkosc += 9;
 					else
 						wielkosc += 7;
@@ -776,8 +777,8 @@ namespace DalvoVex
 				}
 				else
 					ObjTar2 = false;
-				// The tariff-dated bits are decoded ahead of their place in bit order because Wb1
-				// and Wb2 below need EnTar1Data and EnTar2Data. Moving them after Wdx would size
+				// The tariff-dated bits are decoded ahead of their place in bit order because taryfa1Aktywna
+				// and taryfa2Aktywna below need EnTar1Data and EnTar2Data. Moving them after Wdx would size
 				// Wdx from stale flags.
 				if ((m & 0x8000000) != 0)
 				{
@@ -799,21 +800,21 @@ namespace DalvoVex
 				}
 				else
 					EnTar2Data = false;
-				bool Wb1 = (EnTar1 || ObjTar1) || EnTar1Data;
-				bool Wb2 = (EnTar2 || ObjTar2) || EnTar2Data;
+				bool taryfa1Aktywna = (EnTar1 || ObjTar1) || EnTar1Data;
+				bool taryfa2Aktywna = (EnTar2 || ObjTar2) || EnTar2Data;
 				if ((m & 0x1000) != 0)
 				{
 					Wdx = true;
-					if (b)
+					if (trybRozszerzony)
 					{
 						wielkosc += 15;//4(Tf)+3(Dx)+2(Rx)+1(PS)+2(FZ)+3(OPL)
-						if (Wb1)
+						if (taryfa1Aktywna)
 							wielkosc += 8;
-						else//b and !Wb1
+						else//trybRozszerzony and !taryfa1Aktywna
 							wielkosc += 7;
-						if (Wb2)
+						if (taryfa2Aktywna)
 							wielkosc += 9;
-						else//b and !Wb2
+						else//trybRozszerzony and !taryfa2Aktywna
 							wielkosc += 7;
 					}
 					else
@@ -925,7 +926,7 @@ namespace DalvoVex
 				if ((m & 0x4000000) != 0)
 				{
 					EnDoData = true;
-					if (b)
+					if (trybRozszerzony)
 					{
 						if (jednostkaEn == "cal")
 							wielkosc += 17;
@@ -952,16 +953,16 @@ namespace DalvoVex
 				if ((m & 0x40000000) != 0)
 				{
 					WdxData = true;
-					if (b)
+					if (trybRozszerzony)
 					{
 						wielkosc += 15;//4(Tf)+3(Dx)+2(Rx)+1(PS)+2(FZ)+3(OPL)
-						if (Wb1)
+						if (taryfa1Aktywna)
 							wielkosc += 8;
-						else//b and !Wb1
+						else//trybRozszerzony and !taryfa1Aktywna
 							wielkosc += 7;
-						if (Wb2)
+						if (taryfa2Aktywna)
 							wielkosc += 9;
-						else//b and !Wb2
+						else//trybRozszerzony and !taryfa2Aktywna
 							wielkosc += 7;
 					}
 					else
