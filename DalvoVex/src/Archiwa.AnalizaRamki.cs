@@ -61,12 +61,12 @@ namespace DalvoVex {
             }
             // Kind 0x10 shifted right by 4 gives 1, so it can be compared directly with
             // ramka.Adresowanie.
-            Byte t = (Byte)(bajt >> 4);
-            if (ramka.Adresowanie != t) {
+            Byte rodzajAdresowania = (Byte)(bajt >> 4);
+            if (ramka.Adresowanie != rodzajAdresowania) {
                 ostatniBlad += "Błąd rodzaju adresowania nagłówka";
                 return -4;
             }
-            switch (t) {
+            switch (rodzajAdresowania) {
                 case 0x00:
                     if (ramka.Adres[0] != 0) {
                         ostatniBlad += "Błąd adresu rozgłoszenia";

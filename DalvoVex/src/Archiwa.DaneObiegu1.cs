@@ -693,9 +693,9 @@ namespace DalvoVex
         }
         /// <summary>
         /// Fills param from the configuration byte. Only the value 1 in the low 3 bits causes any
-        /// change. Bits 5 and 6 give the scale step w (0 to 3). Bits 3 and 4 equal to 2 mean
-        /// energy, and any other value means volume. Otherwise param is left untouched. The method
-        /// always returns 0.
+        /// change. Bits 5 and 6 give the scale step krokSkali (0 to 3). Bits 3 and 4 equal to 2
+        /// mean energy, and any other value means volume. Otherwise param is left untouched. The
+        /// method always returns 0.
         /// </summary>
         private int aWartoscWdx(byte konfiguracja, parametrOdczytowy param)
         {
@@ -704,8 +704,8 @@ namespace DalvoVex
                 switch ((konfiguracja & 0x60) >> 5)
                 {
                     case 0:
-                        // Example: konfiguracja 0x31 has low bits 1, w=1 and type 2. That is
-                        // energy with dWartosc = iWartosc, shown with "f0" in kWh.
+                        // Example: konfiguracja 0x31 has low bits 1, krokSkali=1 and type 2. That
+                        // is energy with dWartosc = iWartosc, shown with "f0" in kWh.
                         if (((konfiguracja & 0x18) >> 3) == 2) param.dWartosc = param.iWartosc /( 10.0);
                         else param.dWartosc = param.iWartosc /( 1000.0);
                         break;
@@ -722,20 +722,20 @@ namespace DalvoVex
                         else param.dWartosc = param.iWartosc;
                         break;
                 }
-                int w = (konfiguracja & 0x60) >> 5;
-                // For energy, w 0 or 1 is shown in kWh with one or zero decimals, and w 2 or 3 in
-                // MWh with two or one decimals.
+                int krokSkali = (konfiguracja & 0x60) >> 5;
+                // For energy, krokSkali 0 or 1 is shown in kWh with one or zero decimals, and
+                // krokSkali 2 or 3 in MWh with two or one decimals.
                 if (((konfiguracja & 0x18) >> 3) == 2)
                 {
-                    if (w<2)
+                    if (krokSkali<2)
                     {
-                        if (w==0) param.sWartosc = param.dWartosc.ToString("f1");
+                        if (krokSkali==0) param.sWartosc = param.dWartosc.ToString("f1");
                         else param.sWartosc = param.dWartosc.ToString("f0");
                         param.jednostka = "kWh";
                     }
                     else
                     {
-                        if (w==2) param.sWartosc = param.dWartosc.ToString("f2");
+                        if (krokSkali==2) param.sWartosc = param.dWartosc.ToString("f2");
                         else param.sWartosc = param.dWartosc.ToString("f1");
                         param.jednostka = "MWh";
                     }
@@ -744,9 +744,10 @@ namespace DalvoVex
                 }
                 else
                 {
-                    // For volume, the number of decimals is 3 - w, matching the divisor. Example:
-                    // w=0 divides by 1000 and prints "f3", so 12345 becomes 12.345 m3.
-                    param.sWartosc = param.dWartosc.ToString("f" + (3 - w));
+                    // For volume, the number of decimals is 3 - krokSkali, matching the divisor.
+                    // Example: krokSkali=0 divides by 1000 and prints "f3", so 12345 becomes
+                    // 12.345 m3.
+                    param.sWartosc = param.dWartosc.ToString("f" + (3 - krokSkali));
                     param.jednostka = "m3";
                 }
                 param.typWartosci = parametrOdczytowy.TypWartosci.DOUBLE;
