@@ -46,7 +46,7 @@ namespace DalvoVex
             }
         }
         /// <summary>
-        ///Méthode rond d'initialisation du tableau de permutation P
+        /// Runda inicjalizacji tablicy permutacji P
         /// </summary>
         /// <param name="M">Tablica do inicjacji (klucz)</param>
         /// <param name="m">Długość klucza</param>
@@ -56,7 +56,6 @@ namespace DalvoVex
             // wraps, so a key of any nonzero length is cycled through.
             int n = 0;
             byte b = 0;
-            n = 0;
             while (n < 768)
             {
                 b = (byte)(n % 256);
