@@ -135,7 +135,7 @@ namespace DalvoVex {
         /// </summary>
         int IloscOdczytanychRekordow { get; }
 
-        //Metody declaration
+        //Deklaracje metod
 
         /// <summary>
         /// Ustawienie parametrów portu szeregowego

@@ -57,22 +57,22 @@ namespace WpfChartControl
         /// the two left 1-View boxes. The right 1-View boxes get a per-unit list later, from
         /// DisableItemsComboBoxByUnit.
         /// </summary>
-        private void ComboBox_FillControls(DalvoVex.Wykres axis)
+        private void ComboBox_FillControls(DalvoVex.Wykres wykres)
         {
             try
             {
                 List<PhysicalQuantity> temporaryQuantityList = new List<PhysicalQuantity>() 
                 {
-                    new PhysicalQuantity("Temp. zasilania średnia", axis.TemperaturaZasilaniaSrednia, "Temperatura [" + axis.TemperaturaJednostka + "]"),
-                    new PhysicalQuantity("Temp. zasilania chwilowa", axis.TemperaturaZasilaniaChwilowa, "Temperatura [" + axis.TemperaturaJednostka + "]"),
-                    new PhysicalQuantity("Temp. powrotu średnia", axis.TemperaturaPowrotuSrednia, "Temperatura [" + axis.TemperaturaJednostka + "]" ),
-                    new PhysicalQuantity("Temp. powrotu chwilowa", axis.TemperaturaPowrotuChwilowa, "Temperatura [" + axis.TemperaturaJednostka + "]" ),
-                    new PhysicalQuantity("Różnica temp. średnia", axis.TemperaturaRoznicaSrednia, "Temperatura [" + axis.TemperaturaJednostka + "]" ),
-                    new PhysicalQuantity("Różnica temp. chwilowa", axis.TemperaturaRoznicaChwilowa, "Temperatura [" + axis.TemperaturaJednostka + "]" ),
-                    new PhysicalQuantity("Moc średnia", axis.MocSrednia, "Moc [" + axis.MocJednostka + "]" ), 
-                    new PhysicalQuantity("Moc chwilowa", axis.MocChwilowa, "Moc [" + axis.MocJednostka + "]" ), 
-                    new PhysicalQuantity("Przepływ średni", axis.PrzeplywSredni, "Przepływ [" + axis.PrzeplywJednostka + "]" ), 
-                    new PhysicalQuantity("Przepływ chwilowy", axis.PrzeplywChwilowy, "Przepływ [" + axis.PrzeplywJednostka + "]" )        
+                    new PhysicalQuantity("Temp. zasilania średnia", wykres.TemperaturaZasilaniaSrednia, "Temperatura [" + wykres.TemperaturaJednostka + "]"),
+                    new PhysicalQuantity("Temp. zasilania chwilowa", wykres.TemperaturaZasilaniaChwilowa, "Temperatura [" + wykres.TemperaturaJednostka + "]"),
+                    new PhysicalQuantity("Temp. powrotu średnia", wykres.TemperaturaPowrotuSrednia, "Temperatura [" + wykres.TemperaturaJednostka + "]" ),
+                    new PhysicalQuantity("Temp. powrotu chwilowa", wykres.TemperaturaPowrotuChwilowa, "Temperatura [" + wykres.TemperaturaJednostka + "]" ),
+                    new PhysicalQuantity("Różnica temp. średnia", wykres.TemperaturaRoznicaSrednia, "Temperatura [" + wykres.TemperaturaJednostka + "]" ),
+                    new PhysicalQuantity("Różnica temp. chwilowa", wykres.TemperaturaRoznicaChwilowa, "Temperatura [" + wykres.TemperaturaJednostka + "]" ),
+                    new PhysicalQuantity("Moc średnia", wykres.MocSrednia, "Moc [" + wykres.MocJednostka + "]" ), 
+                    new PhysicalQuantity("Moc chwilowa", wykres.MocChwilowa, "Moc [" + wykres.MocJednostka + "]" ), 
+                    new PhysicalQuantity("Przepływ średni", wykres.PrzeplywSredni, "Przepływ [" + wykres.PrzeplywJednostka + "]" ), 
+                    new PhysicalQuantity("Przepływ chwilowy", wykres.PrzeplywChwilowy, "Przepływ [" + wykres.PrzeplywJednostka + "]" )        
                 };
                 this.cbPhysicalQuantityAxisUL.DataContext = temporaryQuantityList;
                 this.cbPhysicalQuantityAxisUR.DataContext = temporaryQuantityList;
@@ -94,14 +94,14 @@ namespace WpfChartControl
 
         private void GetData() 
         {
-            DalvoVex.Wykres axis = new DalvoVex.Wykres();
+            DalvoVex.Wykres wykres = new DalvoVex.Wykres();
             // The archive name is relative, so it is resolved against the process working
             // directory.
-            axis.Odczyt("Wykres.txt");
+            wykres.Odczyt("Wykres.txt");
 
             // A null archive type is taken as "no archive file". Every control that needs data is
             // disabled, and no quantity is selected.
-            if (axis.TypArchiwum == null)
+            if (wykres.TypArchiwum == null)
             {
                 this.TypArchiwum.Content = "Brak pliku archiwalnego";
                 this.cbStartDateTime.IsEnabled = false;
@@ -114,9 +114,9 @@ namespace WpfChartControl
                 // The boxes need their items before SelectedIndex is set below, and dateTimeRange
                 // must be set before that too. Each selection fires a handler that walks
                 // dateTimeRange.
-                this.ComboBox_FillControls(axis);
-                this.TypArchiwum.Content = "Archiwum: " + axis.TypArchiwum;
-                this.dateTimeRange = axis.CzasDT;
+                this.ComboBox_FillControls(wykres);
+                this.TypArchiwum.Content = "Archiwum: " + wykres.TypArchiwum;
+                this.dateTimeRange = wykres.CzasDT;
                 this.cbPhysicalQuantityAxisUL.SelectedIndex = 0;
                 this.cbPhysicalQuantityAxisUR.SelectedIndex = 1;
                 this.cbPhysicalQuantityAxisDL.SelectedIndex = 2;
@@ -222,9 +222,9 @@ namespace WpfChartControl
                 PhysicalQuantity pQuant = (PhysicalQuantity)this.cbPhysicalQuantityAxisUL.SelectedItem;
                 // The title uses the expanded description, while the Y axis takes the unit label,
                 // e.g. "Temperatura [°C]".
-                string chartTitle = ExtendAbbreviation(pQuant.Description.ToString());
+                string chartTitle = ExtendAbbreviation(pQuant.Description);
                 this.ChartUL.Title = chartTitle;
-                this.ChartULAxisY.Title = pQuant.Unit.ToString();
+                this.ChartULAxisY.Title = pQuant.Unit;
             }
             else 
             {
@@ -251,9 +251,9 @@ namespace WpfChartControl
 
                 this.ChartUR.DataContext = pairDateTime_ChosenPhysQuantity;
                 PhysicalQuantity pQuant = (PhysicalQuantity)this.cbPhysicalQuantityAxisUR.SelectedItem;
-                string chartTitle = ExtendAbbreviation(pQuant.Description.ToString());
+                string chartTitle = ExtendAbbreviation(pQuant.Description);
                 this.ChartUR.Title = chartTitle;
-                this.ChartURAxisY.Title = pQuant.Unit.ToString();
+                this.ChartURAxisY.Title = pQuant.Unit;
             }
             else
             {
@@ -280,9 +280,9 @@ namespace WpfChartControl
 
                 this.ChartDL.DataContext = pairDateTime_ChosenPhysQuantity;
                 PhysicalQuantity pQuant = (PhysicalQuantity)this.cbPhysicalQuantityAxisDL.SelectedItem;
-                string chartTitle = ExtendAbbreviation(pQuant.Description.ToString());
+                string chartTitle = ExtendAbbreviation(pQuant.Description);
                 this.ChartDL.Title = chartTitle;
-                this.ChartDLAxisY.Title = pQuant.Unit.ToString();
+                this.ChartDLAxisY.Title = pQuant.Unit;
             }
             else
             {
@@ -309,9 +309,9 @@ namespace WpfChartControl
 
                 this.ChartDR.DataContext = pairDateTime_ChosenPhysQuantity;
                 PhysicalQuantity pQuant = (PhysicalQuantity)this.cbPhysicalQuantityAxisDR.SelectedItem;
-                string chartTitle = ExtendAbbreviation(pQuant.Description.ToString());
+                string chartTitle = ExtendAbbreviation(pQuant.Description);
                 this.ChartDR.Title = chartTitle;
-                this.ChartDRAxisY.Title = pQuant.Unit.ToString();
+                this.ChartDRAxisY.Title = pQuant.Unit;
             }
             else
             {
@@ -330,19 +330,17 @@ namespace WpfChartControl
             // rendered.
             if (this.gridPanel1View.Visibility == System.Windows.Visibility.Hidden)
             {
-                item = (UIElement)this.gridPanel4View;
+                item = this.gridPanel4View;
                 archiveFileName = this.TypArchiwum.Content.ToString();
                 // The label text "Archiwum: X" becomes the default file name "Archiwum_X_4View".
-                string strTemp = archiveFileName.Replace(": ", "_");
-                archiveFileName = strTemp + "_4View";
+                archiveFileName = archiveFileName.Replace(": ", "_") + "_4View";
 
             }
             else 
             {
-                item = (UIElement)this.gridPanel1View;
+                item = this.gridPanel1View;
                 archiveFileName = this.TypArchiwum.Content.ToString();
-                string strTemp = archiveFileName.Replace(": ", "_");
-                archiveFileName = strTemp + "_1View";
+                archiveFileName = archiveFileName.Replace(": ", "_") + "_1View";
             }
 
             // At 96 DPI one pixel equals one device-independent unit, so a panel 1094.6 units wide
@@ -461,7 +459,7 @@ namespace WpfChartControl
                     // This replaces the items of the second box. From here on, its SelectedIndex
                     // counts within the filtered list, not within AllQuantity.
                     this.DisableItemsComboBoxByUnit(selectedUnit, this.cbPhysicalQuantityAxisUR1View);
-                    this.CommonData1.Title = selectedUnit.Description.ToString(); //opis danych
+                    this.CommonData1.Title = selectedUnit.Description; //opis danych
 
                     this.ChartCommonAxisYLeft.Title = selectedUnit.Unit;
 
@@ -522,7 +520,7 @@ namespace WpfChartControl
                         }
 
                         this.CommonData2.DataContext = pairDateTime_ChosenPhysQuantity;
-                        this.CommonData2.Title = selectedUnit.Description.ToString(); //opis danych
+                        this.CommonData2.Title = selectedUnit.Description; //opis danych
                     }
                     else
                     {
@@ -560,7 +558,7 @@ namespace WpfChartControl
 
 
                     this.DisableItemsComboBoxByUnit(selectedUnit, this.cbPhysicalQuantityAxisDR1View);
-                    this.CommonData3.Title = selectedUnit.Description.ToString(); //opis danych
+                    this.CommonData3.Title = selectedUnit.Description; //opis danych
 
                     this.ChartCommonAxisYRight.Title = selectedUnit.Unit;
 
@@ -619,7 +617,7 @@ namespace WpfChartControl
                         }
 
                         this.CommonData4.DataContext = pairDateTime_ChosenPhysQuantity;
-                        this.CommonData4.Title = selectedUnit.Description.ToString(); //opis danych
+                        this.CommonData4.Title = selectedUnit.Description; //opis danych
                     }
                     else
                     {
@@ -696,13 +694,11 @@ namespace WpfChartControl
         /// </summary>
         private void DisableItemsComboBoxByUnit(PhysicalQuantity element, ComboBox cbControl)
         {
-            List<PhysicalQuantity> tmpAllPhysQuantity = new List<PhysicalQuantity>();
-            tmpAllPhysQuantity = this.AllQuantity;
-            if (tmpAllPhysQuantity == null)
+            if (this.AllQuantity == null)
                 return;
             string selectedUnit = element.Unit; // Unit element'u
             List<PhysicalQuantity> allQuantityWithSelectedUnit = new List<PhysicalQuantity>();
-            foreach (PhysicalQuantity item in tmpAllPhysQuantity)
+            foreach (PhysicalQuantity item in this.AllQuantity)
             {
                 if (item.Unit != selectedUnit)
                     continue;
